@@ -1,0 +1,9 @@
+public enum EquipmentType
+{
+    None,
+    Helmet,
+    Belt,
+    Gauntlet,
+    Backpack,
+    Booster
+}

@@ -1,0 +1,5 @@
+public enum InitSceneState
+{
+    DownloadBundles,
+    ConnectPhoton,
+}

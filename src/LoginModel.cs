@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class LoginModel : SceneSingleton<LoginModel> {
+
+	public void InitSession() {
+	}
+}

@@ -1,0 +1,7 @@
+public enum LootQuality {
+    None = 0,
+    Common,
+    Uncommon,
+    Rare,
+    Legendary
+}

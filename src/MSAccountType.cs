@@ -1,0 +1,5 @@
+public enum MSAccountType {
+	Unregistered = 0,
+	Guest,
+	Facebook
+}

@@ -1,0 +1,7 @@
+public enum MSAction {
+	None = 0,
+	FastAttack,
+    Defend,
+    StrongAttack,
+    Recover
+}

@@ -1,0 +1,6 @@
+public enum MSAvatar {
+	AllRounder,
+	Small,
+	Muscular,
+	Tanker,
+}

@@ -1,0 +1,5 @@
+public enum MSCurrency {
+    Credits,
+    Gems,
+    RealMoney
+}

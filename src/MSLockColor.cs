@@ -1,0 +1,8 @@
+public enum MSLockColor {
+    White,
+    Red,    
+    Green,
+    Blue,
+    Purple,
+    Yellow
+}

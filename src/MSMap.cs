@@ -1,0 +1,6 @@
+public enum MSMap {
+    DarkMoon,
+    Desert,
+    FantasyForest,
+    SpaceShip
+}

@@ -1,0 +1,4 @@
+public static class MSRoomProp {
+    public const string Map = "map";
+    public const string Seed = "seed";
+}

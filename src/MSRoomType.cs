@@ -1,0 +1,4 @@
+public enum MSRoomType {
+    Bot,
+    LiveVS
+}

@@ -1,0 +1,4 @@
+public enum MSRoomVisibility {
+    Public,
+    FriendsOnly
+}

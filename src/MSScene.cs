@@ -1,0 +1,6 @@
+public enum MSScene {
+    Init,
+    Login,
+    Menu,
+    Battle
+}

@@ -1,0 +1,8 @@
+public enum OwnershipOption
+{
+    Fixed,
+
+    Takeover,
+
+    Request
+}
