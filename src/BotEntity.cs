@@ -1,7 +1,7 @@
 public class BotEntity : AvatarEntity
 {
 	/// <summary>
-	/// Stays null until a fight result is assigned.
+	/// Stays Unfought until a fight result is assigned.
 	/// </summary>
-	public BotFightResult result = null;
+	public BotFightResult result = BotFightResult.Unfought;
 }

@@ -40,7 +40,7 @@ public static class ItemUtils {
             UserData.AddItem(loot.item);
 
             GO = card;
-        } else if (loot.currency == MSCurrency.Gems || loot.currency == MSCurrency.Coins) {
+        } else if (loot.currency == MSCurrency.Gems || loot.currency == MSCurrency.Credits) {
 
             var card = NGUITools.AddChild(parent, (GameObject)Resources.Load("CurrencyCard"));
             card.GetComponent<CurrencyCard>().SetValue(loot.currency, loot.amount, true);

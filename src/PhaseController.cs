@@ -69,7 +69,7 @@ public class PhaseController : SceneSingleton<PhaseController>
 
     public void BroadcastActionSubmitted() {
         currentPhaseIndex = 0;
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             MessageDispatcher.SendMessage("PlayerActionsLockedIn");
         }
         else if (roomType == MSRoomType.LiveVS) {
@@ -99,7 +99,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     }
 
     private void BeginPhases() {
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             Debug.Log("Beginning Phase 1 (Bots)");
             AdvancePhaseSequence();
         }
@@ -153,7 +153,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     }
 
     private void BroadcastBattleEnded() {
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             if (winner == player) {
                 WonBattle();
             } else {
@@ -194,7 +194,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     }
 
     private void BroadcastBeginNewTurn() {
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             BeginNewTurn();
         }
         else if (roomType == MSRoomType.LiveVS) {
@@ -213,7 +213,7 @@ public class PhaseController : SceneSingleton<PhaseController>
         playerAction = MSAction.None;
         opponentAction = MSAction.None;
 
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             Debug.Log("Parsing actions for bot");
             playerAction = UserData.Actions[currentPhaseIndex - 1];
             if (!player.HasEnoughStamina(playerAction)) {
@@ -261,7 +261,7 @@ public class PhaseController : SceneSingleton<PhaseController>
                 Receivers = ReceiverGroup.All
             };
             PhotonNetwork.RaiseEvent(3, content, true, eventOptions);
-        } else if (roomType == MSRoomType.Local) {
+        } else if (roomType == MSRoomType.Bot) {
             StartPhase(content);
         }
     }
@@ -269,7 +269,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     private void StartPhase(Hashtable ht) {
         currentPhaseIndex = (int)ht["phaseIndex"];
 
-        if (roomType == MSRoomType.Local) {
+        if (roomType == MSRoomType.Bot) {
             playerAction = (MSAction)(int)ht["p1Action"];
             opponentAction = (MSAction)(int)ht["p2Action"];
         } else if (roomType == MSRoomType.LiveVS) {

@@ -39,7 +39,7 @@ public class PhotonService : Singleton<PhotonService> {
 	}
 
 	public void SetLocalPlayerActions(MSAction[] actions) {
-		if (UserData.RoomType == MSRoomType.LocalVS) {
+		if (UserData.RoomType == MSRoomType.Bot) {
 			UserData.Actions = actions;
 		}
 		else if (UserData.RoomType == MSRoomType.LiveVS) {
@@ -51,7 +51,7 @@ public class PhotonService : Singleton<PhotonService> {
 	}
 
 	public void ClearLocalPlayerActions() {
-		if (UserData.RoomType == MSRoomType.LocalVS) {
+		if (UserData.RoomType == MSRoomType.Bot) {
 			UserData.Actions = null;
 		}
 		else if (UserData.RoomType == MSRoomType.LiveVS) {

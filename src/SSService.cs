@@ -95,7 +95,7 @@ public static class SSService {
 
 	#region UPDATE USER
 
-    public static void UpdateUserRemoteNotificationToken (System.Action<SSResult> callback) {
+    public static void UpdateUserRemoteNotificationToken (System.Action<SSResult> callback = null) {
         if(string.IsNullOrEmpty(RemoteNotificationToken)) return;
 
         string deviceType = "ios";
@@ -187,7 +187,7 @@ public static class SSService {
             CheckInvitesCallback(result);
     }
 
-    public static void AcceptInvite (InvitationEntity entity, string action, System.Action<SSResult> callback = null) {
+    public static void AcceptInvite (InvitationEntity entity, string action = null, System.Action<SSResult> callback = null) {
         AcceptInviteCallback = callback;
 
         HTTPRequest request = new HTTPRequest(new Uri(BaseUrl + "accept_invite"), HTTPMethods.Post, OnAcceptInvite);
@@ -200,7 +200,7 @@ public static class SSService {
         SSResult result = new SSResult(response.DataAsText);
     }
 
-    public static void RejectInvite (InvitationEntity entity, string action, System.Action<SSResult> callback = null) {
+    public static void RejectInvite (InvitationEntity entity, string action = null, System.Action<SSResult> callback = null) {
         RejectInviteCallback = callback;
 
         HTTPRequest request = new HTTPRequest(new Uri(BaseUrl + "reject_invite"), HTTPMethods.Post, OnRejectInvite);

@@ -98,7 +98,7 @@ public class SelectBotPanel : SceneSingleton<SelectBotPanel>
         {
             opponentButtons[i].Init(bots[i]);
 
-            if (bots[i].result == BotResult.NONE)
+            if (bots[i].result == BotFightResult.Unfought)
                 finalCheckHasTrue = false;
         }
 

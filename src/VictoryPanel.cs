@@ -101,7 +101,7 @@ public class VictoryPanel : SceneSingleton<VictoryPanel>
         Open();
 
         //find bot match and set it to won if it was a PVE
-        if (UserData.RoomType == MSRoomType.Offline)
+        if (UserData.RoomType == MSRoomType.Bot)
         {
             List<BotEntity> botEntities = UserData.BotList;
             foreach (BotEntity botEntity in botEntities)
@@ -201,7 +201,7 @@ public class VictoryPanel : SceneSingleton<VictoryPanel>
 
             lootTimeBar.Begin();
         }
-        else if (UserData.RoomType == MSRoomType.Offline)
+        else if (UserData.RoomType == MSRoomType.Bot)
         {
             if (isVictory)
             {
@@ -406,7 +406,7 @@ public class VictoryPanel : SceneSingleton<VictoryPanel>
             //Need to delay invoke 'till after TakeLoot popup is shown
             Invoke("ShowButtons", 0.3f);
         }
-        else if (UserData.RoomType == MSRoomType.Offline)
+        else if (UserData.RoomType == MSRoomType.Bot)
         {
             UnlockLootEntity(rewardIndex);
             _numlootOpened++;
@@ -427,7 +427,7 @@ public class VictoryPanel : SceneSingleton<VictoryPanel>
         MSLootEntity lootEntity = _lootEntities[rewardIndex];
         MSItem itemEntity = lootEntity.item;
 
-        if (UserData.RoomType == MSRoomType.Offline)
+        if (UserData.RoomType == MSRoomType.Bot)
         {
             // A currency reward has no item and a positive amount. Every other entry is added
             // whole as loot.

@@ -1,0 +1,5 @@
+public class FBFriend {
+	public string id;
+	public string name;
+	public bool installed;
+}

@@ -1,5 +1,0 @@
-public enum InitSceneState
-{
-    DownloadBundles,
-    ConnectPhoton,
-}
