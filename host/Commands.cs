@@ -39,7 +39,8 @@ public static class Commands {
 				var delta = new Vector2(float.Parse(d[0], CultureInfo.InvariantCulture), float.Parse(d[1], CultureInfo.InvariantCulture));
 				return Touch(arg, "dragged ", go => go.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver));
 			case "type":
-				((UIInput) Resolve(arg)).value = rest;
+				object field = Resolve(arg);
+				(field as UIInput ?? (field is GameObject ? (GameObject) field : ((Component) field).gameObject).GetComponent<UIInput>()).value = rest;
 				Engine.Frame();
 				return "typed \"" + rest + "\" into " + arg;
 			case "key":

@@ -2,6 +2,7 @@
 // the code loads, and what those files also say (array sizes, list rows, named children, wired buttons and
 // the few serialized values the code depends on).
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Scenes {
@@ -16,7 +17,8 @@ public static class Scenes {
 		case 2: return new[] { typeof(MenuSceneController), typeof(OverlayRect), typeof(MenuPanel), typeof(StatsPanel), typeof(PedastalView),
 			typeof(ResourcesCounter), typeof(BattlePanel), typeof(AvatarPanel), typeof(QuestPanel), typeof(ComicPanel), typeof(RoomPanel),
 			typeof(InvitePanel), typeof(RecordsPanel), typeof(ShopPanel), typeof(SelectBotPanel), typeof(RewardPanel), typeof(StashPanel),
-			typeof(TutorialPanel), typeof(UnlockPanel), typeof(DeveloperPanel), typeof(GameInvitesPanel), typeof(DailyRewardPanel) };
+			typeof(TutorialPanel), typeof(UnlockPanel), typeof(DeveloperPanel), typeof(GameInvitesPanel), typeof(DailyRewardPanel),
+			typeof(ContendedItemsBadge), typeof(InviteCountBadge) };
 		default: return new[] { typeof(BattleSceneController), typeof(PhaseController), typeof(ActionBar), typeof(ActionSelector),
 			typeof(SigilPanel), typeof(TimeCounter), typeof(CutsceneManager), typeof(EffectSpawner), typeof(DamageCounterSpawner),
 			typeof(VictoryPanel), typeof(LockPanel) };
@@ -46,7 +48,65 @@ public static class Scenes {
 			c.gameObject.SetActive(false);
 			Child<UIPanel>(c, "Panel");
 		}
-		if (c is OverlayRect) c.gameObject.AddComponent<UIPanel>();
+		if (c is OverlayRect || c is StatsPanel) c.gameObject.AddComponent<UIPanel>();
+		if (c is DailyRewardPanel) ((DailyRewardPanel) c).cells = new DailyRewardCell[5];
+		if (c is StashItemLockCounter) ((StashItemLockCounter) c).lockSprites = new UISprite[3];
+		if (c is InventoryRow) ((InventoryRow) c).slots = new InventorySlot[4];
+		if (c is FriendsRow) ((FriendsRow) c).slots = new FriendButton[2];
+		if (c is ComicPanel) Child<ComicSwipeSensor>(c, "swipeSensor");
+		if (c is TutorialPanel) Child<TutorialSwipeSensor>(c, "swipeSensor");
+		if (c is StashPanel) ((StashPanel) c).wrapContent = Rows<ContendedItemEntry>(c, 10);
+		if (c is GameInvitesPanel) ((GameInvitesPanel) c).wrapContent = Rows<GameInvitationCell>(c, 10);
+		if (c is InvitePanel) ((InvitePanel) c).wrapContent = Rows<FriendsRow>(c, 10);
+
+		var quests = c as QuestPanel;
+		if (quests != null) {
+			EventDelegate.Callback[] chapters = { quests.ViewChapter1, quests.ViewChapter2, quests.ViewChapter3, quests.ViewChapter4 };
+			quests.questButtons = new UIButton[4];
+			for (int i = 0; i < 4; i++) quests.questButtons[i] = Button(quests.gameObject, "Chapter" + (i + 1), chapters[i]);
+			quests.locks = new UISprite[4];
+		}
+
+		var avatars = c as AvatarPanel;
+		if (avatars != null) {
+			avatars.avatarSelectButtons = new AvatarSelectButton[4];
+			for (int i = 0; i < 4; i++) (avatars.avatarSelectButtons[i] = Child<AvatarSelectButton>(avatars, ((MSAvatar) i).ToString())).avatar = (MSAvatar) i;
+			foreach (CategoryFilter filter in Enum.GetValues(typeof(CategoryFilter))) {
+				var button = Child<CategoryButton>(avatars, filter.ToString());
+				button.filter = filter;
+				if (filter == CategoryFilter.Helmets) avatars.helmetButton = button;
+			}
+			avatars.boosterCategorySelector = new GameObject("boosterCategorySelector");
+			avatars.boosterCategorySelector.transform.SetParent(avatars.transform, false);
+			avatars.boosterCategoryButtons = new BoosterCategoryButton[4];
+			for (int i = 0; i < 4; i++) {
+				var button = avatars.boosterCategoryButtons[i] = Child<BoosterCategoryButton>(avatars.boosterCategorySelector.transform, "Booster" + (CategoryFilter) (1 << i));
+				button.filter = (CategoryFilter) (1 << i);
+			}
+			avatars.wrapContent = Rows<InventoryRow>(avatars, 13);
+		}
+
+		var bots = c as SelectBotPanel;
+		if (bots != null) bots.opponentButtons = Enumerable.Range(0, 10).Select(i => Child<OpponentEntry>(bots, "Opponent" + i)).ToList();
+
+		var unlock = c as UnlockPanel;
+		if (unlock != null) unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock, "Lock" + i)).ToList();
+
+		var shop = c as ShopPanel;
+		if (shop != null) {
+			shop.crateButtons = new[] { "normal1", "normal2", "normal3", "premium1", "premium2", "premium3" }
+				.Select(id => Child<ShopItemButton>(shop, id)).ToList();
+			// The store's product ids are keyed in ShopItems.json by the names of MSProductId's constants.
+			shop.iapButtons = new[] { "Coins1", "Coins2", "Coins3", "Gems1", "Gems2", "Gems3" }.Select(id => Child<ShopItemButton>(shop, id)).ToList();
+			foreach (ShopItemButton button in shop.crateButtons.Concat(shop.iapButtons)) button.crateId = button.name;
+		}
+
+		var pedestal = c as PedastalView;
+		if (pedestal != null) {
+			pedestal.playerPedastal = new GameObject("playerPedastal").transform;
+			pedestal.playerPedastal.SetParent(pedestal.transform, false);
+			Child<SwipeToRotate>(pedestal, "swipe").pedastalTransform = pedestal.playerPedastal;
+		}
 
 		var popup = c as PopupController;
 		if (popup != null) {
@@ -70,7 +130,15 @@ public static class Scenes {
 			var input = usernamePanel.usernameLabel.gameObject.AddComponent<UIInput>();
 			input.label = usernamePanel.usernameLabel;
 			usernamePanel.usernameLabel.gameObject.AddComponent<UsernameInput>();
+			usernamePanel.acceptButton = Button(usernamePanel.gameObject, "acceptButton", usernamePanel.RegisterUsername);
 		}
+	}
+
+	// A list under a UIWrapContent, with its rows.
+	static UIWrapContent Rows<T>(Component parent, int count) where T : Component {
+		var list = Child<UIWrapContent>(parent, "wrapContent");
+		for (int i = 0; i < count; i++) Child<T>(list, "Row" + i);
+		return list;
 	}
 
 	static T Child<T>(Component parent, string name) where T : Component {

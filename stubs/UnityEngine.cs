@@ -30,10 +30,13 @@ namespace UnityEngine {
 		// Registers the scene builders (root components of scene i), the prefabs (components of a prefab's
 		// root, null for none) and the table of what the scene and prefab files also say; starts a new world.
 		public static void Register(Func<int, Type[]> sceneBuilder, Func<string, Type[]> prefabBuilder, Action<Component> serializedValues) {
-			foreach (var go in objects.ToArray()) go.destroyed = true;
+			foreach (var go in objects.ToArray()) {
+				go.destroyed = true;
+				foreach (var c in go.components) c.destroyed = true;
+			}
 			objects.Clear();
 			resources.Clear();
-			levelToLoad = -1;
+			levelToLoad = Application.loadedLevel = -1;
 			scenes = sceneBuilder; prefabs = prefabBuilder; table = serializedValues;
 			Time.Reset();
 			if (WorldReset != null) WorldReset();
@@ -45,6 +48,7 @@ namespace UnityEngine {
 			Input.down = keysDown;
 			foreach (var b in Live().ToList())
 				if (!b.started && b.IsRunning) { b.started = true; Call(b, "Start"); }
+			foreach (var b in Live().ToList()) if (b.IsRunning) Call(b, "FixedUpdate");
 			foreach (var b in Live().ToList()) if (b.IsRunning) Call(b, "Update");
 			foreach (var m in Live().OfType<MonoBehaviour>().ToList()) m.Tick();
 			if (Tick != null) Tick();
@@ -89,7 +93,9 @@ namespace UnityEngine {
 				return root;
 			}
 			foreach (var go in made) go.live = true;
-			foreach (var go in made.Where(o => o.transform.parent == null)) go.Refresh();
+			var tree = made.Where(o => o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<Component>(true)).ToList();
+			foreach (var c in tree) c.Awaken();
+			foreach (var c in tree) c.Refresh();
 			return root;
 		}
 
@@ -116,6 +122,10 @@ namespace UnityEngine {
 			if (share) {
 				var root = roots.FirstOrDefault(r => type.IsInstanceOfType(r) && r != owner);
 				if (root != null) return root;
+			}
+			for (var t = owner.transform; t != null; t = t.parent) {
+				var ancestor = t.gameObject.GetComponent(type);
+				if (ancestor != null && ancestor != owner) return ancestor;
 			}
 			return Child(name, owner).AddComponent(type);
 		}
@@ -335,10 +345,12 @@ namespace UnityEngine {
 		}
 
 		// Brings Awake, OnEnable and OnDisable up to date with the tree's active flags.
+		// Awake comes first for the whole tree, then OnEnable, so that an OnEnable finds its children awake.
 		internal void Refresh() {
 			if (destroyed) return;
-			foreach (var c in components.ToList()) c.Refresh();
-			foreach (Transform child in transform.children.ToList()) child.gameObject.Refresh();
+			var tree = GetComponentsInChildren<Component>(true);
+			foreach (var c in tree) c.Awaken();
+			foreach (var c in tree) c.Refresh();
 		}
 
 		internal void Attach(Component c) {
@@ -406,10 +418,14 @@ namespace UnityEngine {
 
 		internal virtual bool IsEnabled { get { return true; } }
 
+		internal void Awaken() {
+			if (!destroyed && go.live && !awoken && go.activeInHierarchy) { awoken = true; Engine.Call(this, "Awake"); }
+		}
+
 		internal void Refresh() {
 			if (destroyed || !go.live) return;
+			Awaken();
 			bool act = go.activeInHierarchy;
-			if (act && !awoken) { awoken = true; Engine.Call(this, "Awake"); }
 			bool on = act && IsEnabled && !destroyed;
 			if (on && !enabledCalled) { enabledCalled = true; Engine.Call(this, "OnEnable"); }
 			else if (!on && enabledCalled) {

@@ -188,8 +188,9 @@ class GameState {
     object ConnectFacebook(Account me, IFormCollection f) {
         string fbId = Field(f, "fb_id");
         if (fbId.Length == 0) return Answer(4, new { message = "fb_id missing" });
+        // An id already linked to another account switches the game to that account (its token and id).
         Account linked = ByFbId(fbId);
-        if (linked != null && linked != me) return Answer(3, new { account_id = linked.Id });
+        if (linked != null && linked != me) return Answer(0, new { token = linked.Token, account_id = linked.Id });
         me.FbId = fbId;
         return Answer(0, new { token = me.Token, account_id = me.Id });
     }

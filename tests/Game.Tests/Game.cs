@@ -9,9 +9,14 @@ using Xunit;
 
 public sealed class Game : IDisposable {
 	public readonly WebApplication Server;
-	public readonly string SaveDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+	public readonly string SaveDir;
+	readonly bool ownsServer, ownsSaveDir;
 
-	public Game(string fbUser = null, string fbFriends = null, WebApplication server = null) {
+	// A new copy of the game; given a server or a save folder, it shares them with another copy.
+	public Game(string fbUser = null, string fbFriends = null, WebApplication server = null, string saveDir = null) {
+		ownsServer = server == null;
+		ownsSaveDir = saveDir == null;
+		SaveDir = saveDir ?? Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(SaveDir);
 		Server = server ?? GameServer.Start(0);
 		Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
@@ -46,7 +51,20 @@ public sealed class Game : IDisposable {
 	}
 
 	public void Dispose() {
-		Server.StopAsync().Wait();
-		Directory.Delete(SaveDir, true);
+		if (ownsServer) Server.StopAsync().Wait();
+		if (ownsSaveDir) Directory.Delete(SaveDir, true);
+	}
+
+	// A guest account registered with that name, in the menu.
+	public void RegisterGuest(string name) {
+		Until(() => Application.loadedLevel == 1);
+		Do("call ChooseAccountPanel.PlayAsGuest");
+		Do("type SetUsernamePanel.usernameLabel " + name);
+		Do("click SetUsernamePanel.acceptButton");
+		Until(() => Application.loadedLevel == 2);
+	}
+
+	public string PopupMessage() {
+		return PopupController.Instance.popupPanel.gameObject.activeInHierarchy ? PopupController.Instance.messageLabel.text : null;
 	}
 }
