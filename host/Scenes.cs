@@ -19,9 +19,9 @@ public static class Scenes {
 			typeof(InvitePanel), typeof(RecordsPanel), typeof(ShopPanel), typeof(SelectBotPanel), typeof(RewardPanel), typeof(StashPanel),
 			typeof(TutorialPanel), typeof(UnlockPanel), typeof(DeveloperPanel), typeof(GameInvitesPanel), typeof(DailyRewardPanel),
 			typeof(ContendedItemsBadge), typeof(InviteCountBadge) };
-		default: return new[] { typeof(BattleSceneController), typeof(PhaseController), typeof(ActionBar), typeof(ActionSelector),
-			typeof(SigilPanel), typeof(TimeCounter), typeof(CutsceneManager), typeof(EffectSpawner), typeof(DamageCounterSpawner),
-			typeof(VictoryPanel), typeof(LockPanel) };
+		default: return new[] { typeof(BattleSceneController), typeof(OverlayRect), typeof(PhaseController), typeof(ActionBar),
+			typeof(ActionSelector), typeof(SigilPanel), typeof(TimeCounter), typeof(CutsceneManager), typeof(EffectSpawner),
+			typeof(DamageCounterSpawner), typeof(VictoryPanel), typeof(LockPanel) };
 		}
 	}
 
@@ -49,6 +49,7 @@ public static class Scenes {
 			Child<UIPanel>(c, "Panel");
 		}
 		if (c is OverlayRect || c is StatsPanel) c.gameObject.AddComponent<UIPanel>();
+		if (c is ItemCard || c is CurrencyCard) c.gameObject.AddComponent<UIWidget>();
 		if (c is DailyRewardPanel) ((DailyRewardPanel) c).cells = new DailyRewardCell[5];
 		if (c is StashItemLockCounter) ((StashItemLockCounter) c).lockSprites = new UISprite[3];
 		if (c is InventoryRow) ((InventoryRow) c).slots = new InventorySlot[4];
@@ -108,6 +109,42 @@ public static class Scenes {
 			Child<SwipeToRotate>(pedestal, "swipe").pedastalTransform = pedestal.playerPedastal;
 		}
 
+		// The avatars are spawned: the battle scene holds none.
+		var avatar = c as PlayerController;
+		if (avatar != null && avatar.transform.parent != null) UnityEngine.Object.DestroyImmediate(avatar.gameObject);
+		else if (avatar != null) avatar.animator = avatar.gameObject.AddComponent<Animator>();
+
+		var bar = c as ActionBar;
+		if (bar != null) {
+			bar.actionButtons = new ActionButton[3];
+			for (int i = 0; i < 3; i++) {
+				var button = bar.actionButtons[i] = Child<ActionButton>(bar, "actionButtons " + i);
+				button.phaseIndex = i;
+				button.button = button.gameObject.AddComponent<UIButton>();
+			}
+			bar.battleButton = Button(bar.gameObject, "battleButton", bar.SubmitActions).transform;
+		}
+
+		var selector = c as ActionSelector;
+		if (selector != null) {
+			selector.buttonGrid = new GameObject("buttonGrid");
+			selector.buttonGrid.transform.SetParent(selector.transform, false);
+			selector.buttonGrid.SetActive(false);
+			foreach (MSAction action in new[] { MSAction.FastAttack, MSAction.StrongAttack, MSAction.Defend, MSAction.Recover })
+				Child<ActionSelectButton>(selector.buttonGrid.transform, action.ToString()).action = action;
+		}
+
+		var timer = c as TimeCounter;
+		if (timer != null) (timer.timeBar = Child<UIProgressBar>(timer, "timeBar")).gameObject.AddComponent<UISprite>();
+
+		var victory = c as VictoryPanel;
+		if (victory != null) {
+			victory.lootButtons = new LootButton[6];
+			for (int i = 0; i < 6; i++) (victory.lootButtons[i] = Child<LootButton>(victory, "lootButtons " + i)).rewardIndex = i;
+			victory.itemCards = new ItemCard[6];
+			victory.acceptButton = Bubble(victory, "acceptButton", victory.AcceptRewards);
+		}
+
 		var popup = c as PopupController;
 		if (popup != null) {
 			popup.popupPanel = Child<UIPanel>(popup, "popupPanel");
@@ -132,6 +169,14 @@ public static class Scenes {
 			usernamePanel.usernameLabel.gameObject.AddComponent<UsernameInput>();
 			usernamePanel.acceptButton = Button(usernamePanel.gameObject, "acceptButton", usernamePanel.RegisterUsername);
 		}
+	}
+
+	// A BubbleButton whose button is wired to a method.
+	static BubbleButton Bubble(Component parent, string name, EventDelegate.Callback onClick) {
+		var bubble = Child<BubbleButton>(parent, name);
+		bubble.button = bubble.gameObject.AddComponent<UIButton>();
+		EventDelegate.Set(bubble.button.onClick, onClick);
+		return bubble;
 	}
 
 	// A list under a UIWrapContent, with its rows.

@@ -290,6 +290,7 @@ public class PhaseController : SceneSingleton<PhaseController>
         }       
 
         Debug.Log(string.Format("Start phase : Player({0}) vs Opponent({1})", playerAction, opponentAction));
+        MessageDispatcher.SendMessage(this, "StartPhase", currentPhaseIndex, -1);
         SceneSingleton<SigilPanel>.Instance.Display(playerAction, opponentAction, OnSigilCompareComplete);
     }
 
@@ -414,7 +415,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     IEnumerator Sequence_RecoverBeforeAttack_Phase1() {        
         yield return new WaitForSeconds(1f);
         SceneSingleton<CutsceneManager>.Instance.Standby();
-        Sequence_FastAttack_Phase1(attacker, defender, OnTurnEnd);
+        Sequence_StrongAttack_Phase1(attacker, defender, OnTurnEnd);
     }
 
     /* SEQUENCE: RECOVER VS DEFEND */

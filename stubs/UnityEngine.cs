@@ -101,6 +101,7 @@ namespace UnityEngine {
 
 		static void Fill(Component c) {
 			if (table != null) table(c);
+			if (c.destroyed) return;
 			foreach (var f in SerializedFields(c.GetType())) {
 				var type = f.FieldType;
 				var value = f.GetValue(c);
@@ -240,7 +241,7 @@ namespace UnityEngine {
 			var stub = src.GetType().Assembly == typeof(Engine).Assembly;
 			for (var t = src.GetType(); t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (stub && !f.IsInitOnly || SerializedFields(t).Contains(f)) f.SetValue(dst, Remap(f.GetValue(src), map));
+					if (stub && f.IsPublic && !f.IsInitOnly || SerializedFields(t).Contains(f)) f.SetValue(dst, Remap(f.GetValue(src), map));
 		}
 
 		static object Remap(object v, Dictionary<object, object> map) {

@@ -62,6 +62,7 @@ public sealed class Game : IDisposable {
 		Do("type SetUsernamePanel.usernameLabel " + name);
 		Do("click SetUsernamePanel.acceptButton");
 		Until(() => Application.loadedLevel == 2);
+		Do("wait 1");
 	}
 
 	public string PopupMessage() {
