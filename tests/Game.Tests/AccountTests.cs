@@ -2,6 +2,16 @@ using UnityEngine;
 using Xunit;
 
 public class AccountTests {
+	// A first launch with Facebook: no linked account yet, so the player picks a name.
+	static void RegisterWithFacebook(Game game, string name) {
+		game.Until(() => Application.loadedLevel == 1);
+		game.Do("call ChooseAccountPanel.FacebookConnect");
+		game.Until(() => ((SetUsernamePanel) game.Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
+		game.Do("type SetUsernamePanel.usernameLabel " + name);
+		game.Do("click SetUsernamePanel.acceptButton");
+		game.Until(() => Application.loadedLevel == 2);
+	}
+
 	[Fact]
 	public void GuestRegistersAndReachesTheMenu() {
 		using (var game = new Game()) {
@@ -53,12 +63,7 @@ public class AccountTests {
 	[Fact]
 	public void FacebookRegistersThenRestoresTheAccountOnAnotherDevice() {
 		using (var first = new Game(fbUser: "100:Ann Lee")) {
-			first.Until(() => Application.loadedLevel == 1);
-			first.Do("call ChooseAccountPanel.FacebookConnect");
-			first.Until(() => ((SetUsernamePanel) first.Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
-			first.Do("type SetUsernamePanel.usernameLabel Annie");
-			first.Do("click SetUsernamePanel.acceptButton");
-			first.Until(() => Application.loadedLevel == 2);
+			RegisterWithFacebook(first, "Annie");
 			Assert.Equal(MSAccountType.Facebook, UserData.AccountType);
 			int id = UserData.AccountId, coins = UserData.Coins = 4321, items = UserData.Items.Count;
 			first.Do("call MenuSceneController.OpenDeveloperPanel");
@@ -104,12 +109,7 @@ public class AccountTests {
 	[Fact]
 	public void AGuestLinkingAnAlreadyLinkedFacebookIdLoadsThatAccount() {
 		using (var owner = new Game(fbUser: "300:Di Ray")) {
-			owner.Until(() => Application.loadedLevel == 1);
-			owner.Do("call ChooseAccountPanel.FacebookConnect");
-			owner.Until(() => ((SetUsernamePanel) owner.Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
-			owner.Do("type SetUsernamePanel.usernameLabel Dianne");
-			owner.Do("click SetUsernamePanel.acceptButton");
-			owner.Until(() => Application.loadedLevel == 2);
+			RegisterWithFacebook(owner, "Dianne");
 			int ownerId = UserData.AccountId;
 			using (var guest = new Game(fbUser: "300:Di Ray", server: owner.Server)) {
 				guest.RegisterGuest("Guesty");
