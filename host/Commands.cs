@@ -16,6 +16,7 @@ public static class Commands {
 		if (words.Length == 0) return "";
 		string arg = words.Length > 1 ? words[1] : null;
 		string rest = words.Length > 2 ? words[2] : "";
+		string path = words.Length > 2 ? arg + " " + rest : arg;	// a child's name may hold a space ("slots 0")
 		try {
 			switch (words[0]) {
 			case "wait":
@@ -26,9 +27,9 @@ public static class Commands {
 			case "call":
 				return "called " + arg + Answer(Call(arg, rest));
 			case "click":
-				return Touch(arg, "clicked ", go => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
+				return Touch(path, "clicked ", go => go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver));
 			case "press":
-				return Touch(arg, "pressed ", go => { go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); });
+				return Touch(path, "pressed ", go => { go.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver); go.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver); });
 			case "swipe":
 				string[] s = rest.Split(' ');
 				var gesture = new Gesture { swipe = s[0] == "left" ? EasyTouch.SwipeDirection.Left : EasyTouch.SwipeDirection.Right, touchCount = 1,
@@ -47,7 +48,7 @@ public static class Commands {
 				Engine.Frame((KeyCode) Enum.Parse(typeof(KeyCode), arg));
 				return "pressed key " + arg;
 			case "show":
-				return Show(Resolve(arg));
+				return Show(Resolve(path));
 			case "get":
 				return arg + " = " + Describe(Resolve(arg));
 			case "scene":

@@ -49,6 +49,7 @@ public static class Scenes {
 			Child<UIPanel>(c, "Panel");
 		}
 		if (c is OverlayRect || c is StatsPanel) c.gameObject.AddComponent<UIPanel>();
+		if (c is ItemCard) c.gameObject.AddComponent<UIWidget>();
 		if (c is DailyRewardPanel) ((DailyRewardPanel) c).cells = new DailyRewardCell[5];
 		if (c is StashItemLockCounter) ((StashItemLockCounter) c).lockSprites = new UISprite[3];
 		if (c is InventoryRow) ((InventoryRow) c).slots = new InventorySlot[4];

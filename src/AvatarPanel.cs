@@ -337,7 +337,7 @@ public class AvatarPanel : SceneSingleton<AvatarPanel> {
 		}
 		else if (selectedSlot.HasItem()) {
 
-			if ((object) equippedSlot.item == (object) selectedSlot.item) {		// check if this item is already equipped
+			if (ItemUtils.Equals(equippedSlot.item, selectedSlot.item)) {		// check if this item is already equipped
 				Unequip();
 				SetSelectedItem(currentSlot);
 				return;
