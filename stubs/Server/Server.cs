@@ -49,6 +49,7 @@ public static class GameServer {
     // All routes live here: /api/<endpoint> for SSService; a Photon stand-in goes under /photon/... later.
     static void MapRoutes(WebApplication app, GameState state) {
         app.MapPost("/api/{endpoint}", (HttpContext ctx, string endpoint) => state.Handle(ctx, endpoint));
+        ((IApplicationBuilder) app).Properties["state"] = state; // for a test to read what was stored
         new PhotonState().MapRoutes(app);
     }
 }
