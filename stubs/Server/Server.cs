@@ -46,7 +46,7 @@ public static class GameServer {
         return app;
     }
 
-    // All routes live here: /api/<endpoint> for SSService; a Photon stand-in goes under /photon/... later.
+    // All routes live here: /api/<endpoint> for SSService, /photon/... for the Photon stand-in.
     static void MapRoutes(WebApplication app, GameState state) {
         app.MapPost("/api/{endpoint}", (HttpContext ctx, string endpoint) => state.Handle(ctx, endpoint));
         ((IApplicationBuilder) app).Properties["state"] = state; // for a test to read what was stored
