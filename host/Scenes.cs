@@ -26,7 +26,7 @@ public static class Scenes {
 	}
 
 	static Type[] Prefab(string path) {
-		if (path == "ItemCard") return new[] { typeof(ItemCard) };
+		if (path == "ItemCard") return new[] { typeof(ItemCard), typeof(UIWidget) };
 		if (path == "CurrencyCard") return new[] { typeof(CurrencyCard) };
 		if (path == "PageDot" || path == "BrokenSection") return new[] { typeof(UISprite) };
 		if (path == "DmgCounter") return new[] { typeof(DamageCounter) };
@@ -94,11 +94,20 @@ public static class Scenes {
 
 		var shop = c as ShopPanel;
 		if (shop != null) {
+			shop.crateGrid = Child<UIGrid>(shop, "crateGrid");
+			shop.iapGrid = Child<UIGrid>(shop, "iapGrid");
 			shop.crateButtons = new[] { "normal1", "normal2", "normal3", "premium1", "premium2", "premium3" }
-				.Select(id => Child<ShopItemButton>(shop, id)).ToList();
+				.Select(id => Child<ShopItemButton>(shop.crateGrid, id)).ToList();
 			// The store's product ids are keyed in ShopItems.json by the names of MSProductId's constants.
-			shop.iapButtons = new[] { "Coins1", "Coins2", "Coins3", "Gems1", "Gems2", "Gems3" }.Select(id => Child<ShopItemButton>(shop, id)).ToList();
+			shop.iapButtons = new[] { "Coins1", "Coins2", "Coins3", "Gems1", "Gems2", "Gems3" }.Select(id => Child<ShopItemButton>(shop.iapGrid, id)).ToList();
 			foreach (ShopItemButton button in shop.crateButtons.Concat(shop.iapButtons)) button.crateId = button.name;
+			Button(shop.gameObject, "unlockButton", shop.Unlock);
+		}
+
+		var reward = c as RewardPanel;
+		if (reward != null) {
+			reward.acceptButton = Child<BubbleButton>(reward, "acceptButton");
+			reward.acceptButton.button = Button(reward.acceptButton.gameObject, "button", reward.OnAcceptAll);
 		}
 
 		var pedestal = c as PedastalView;

@@ -148,7 +148,7 @@ public class ShopPanel : SceneSingleton<ShopPanel>
             }
             else
             {
-                Singleton<PopupController>.Instance.NotEnoughCurrency(MSCurrency.Gems, OnStoreRedirect, null);
+                Singleton<PopupController>.Instance.NotEnoughCurrency(MSCurrency.Credits, OnStoreRedirect, null);
             }
         }
     }

@@ -523,7 +523,7 @@ namespace UnityEngine {
 				var top = co.stack.Peek();
 				bool more;
 				try { more = top.MoveNext(); }
-				catch (Exception e) { Debug.LogException(e); more = false; co.stack.Clear(); }
+				catch (Exception e) { Debug.LogException(e); co.stack.Clear(); continue; }
 				if (!more) { co.stack.Pop(); continue; }
 				var cur = top.Current;
 				if (cur is IEnumerator) { co.stack.Push((IEnumerator) cur); continue; }
