@@ -93,6 +93,15 @@ public static class Scenes {
 		var unlock = c as UnlockPanel;
 		if (unlock != null) unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock, "Lock" + i)).ToList();
 
+		var room = c as RoomPanel;
+		if (room != null) room.readyButton = Bubble(room, "readyButton", room.Ready);
+
+		var locks = c as LockPanel;
+		if (locks != null) {
+			locks.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(locks, "Lock" + i)).ToList();
+			locks.acceptButton = Bubble(locks, "acceptButton", locks.ReturnToMenu);
+		}
+
 		var shop = c as ShopPanel;
 		if (shop != null) {
 			shop.crateButtons = new[] { "normal1", "normal2", "normal3", "premium1", "premium2", "premium3" }

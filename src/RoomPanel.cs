@@ -144,10 +144,11 @@ public class RoomPanel : MonoBehaviour
 
             if (roundTime < 0)
             {
-                roundTime = 0;
                 startTimeLabel.text = "Match starting ...";
 
-                broadcastLoadBattle();
+                if (roundTime > -1)
+                    broadcastLoadBattle();
+                roundTime = -1;
             }
         }
         else

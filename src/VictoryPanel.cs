@@ -510,9 +510,8 @@ public class VictoryPanel : SceneSingleton<VictoryPanel>
     }
     private void DisplayGear(string uid)
     {
-        // The uid is looked up among the local player's items. If nothing matches, the card is set
-        // from null.
-        List<MSItem> items = SceneSingleton<PhaseController>.Instance.player.entity.items;
+        // The uid is looked up among the loser's items. If nothing matches, the card is set from null.
+        List<MSItem> items = (isVictory ? SceneSingleton<PhaseController>.Instance.opponent : SceneSingleton<PhaseController>.Instance.player).entity.items;
         MSItem item = null;
 
         foreach (MSItem i in items)

@@ -1,0 +1,147 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+// Two copies of the game in a live match: the test's own (Alice, the room's master) and a second host process (Bob),
+// each with its own save folder, against one server stand-in. Alice is the one who loses.
+public class LiveMatchTests {
+	// The second copy: the host as a child process, driven by typed commands.
+	sealed class Copy : IDisposable {
+		readonly Process process;
+		readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+
+		public Copy(Game game) {
+			Directory.CreateDirectory(saveDir);
+			var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") {
+				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+			info.Environment["GAME_SAVE_DIR"] = saveDir;
+			info.Environment["GAME_SERVER"] = Environment.GetEnvironmentVariable("GAME_SERVER");
+			info.Environment.Remove("FB_USER");
+			process = Process.Start(info);
+			process.ErrorDataReceived += (s, e) => { };
+			process.BeginErrorReadLine();
+		}
+
+		public void Send(string command) { process.StandardInput.WriteLine(command); process.StandardInput.Flush(); }
+
+		public string Read() {
+			var line = process.StandardOutput.ReadLineAsync();
+			Assert.True(line.Wait(60000), "the second copy did not answer");
+			Assert.DoesNotContain("error:", line.Result);
+			return line.Result;
+		}
+
+		public string Do(string command) { Send(command); return Read(); }
+
+		public string Get(string path) { return Do("get " + path).Substring(path.Length + 3).Trim('"'); }
+
+		public void Dispose() {
+			try { process.Kill(true); } catch (Exception) { }
+			process.Dispose();
+			try { Directory.Delete(saveDir, true); } catch (Exception) { }
+		}
+	}
+
+	// Runs both copies half a second at a time until the condition holds.
+	static void Both(Copy bob, Func<bool> condition, float seconds = 30) {
+		for (float t = 0; !condition(); t += 0.5f) {
+			Assert.True(t < seconds, "timed out");
+			bob.Send("wait 0.5");
+			for (int i = 0; i < 15; i++) Engine.Frame();
+			bob.Read();
+		}
+	}
+
+	static PlayerController Avatar(Game alice, string which) { return (PlayerController) alice.Get("BattleSceneController." + which); }
+
+	// Alice, wearing a helmet (with that many security charges), and Bob match at random, get ready and reach their first turn.
+	static Copy StartMatch(Game alice, out MSItem helmet, float security = 0) {
+		alice.RegisterGuest("Alice");
+		helmet = LootGenerator.CreateItem(1, UserData.CurrentAvatar, EquipmentType.Helmet);
+		if (security > 0) helmet.boosts.Add(new KeyValuePair<string, float>("security", security));
+		AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Helmet, helmet);
+		var bob = new Copy(alice);
+		bob.Do("wait 2");
+		bob.Do("call ChooseAccountPanel.PlayAsGuest");
+		bob.Do("type SetUsernamePanel.usernameLabel Bob");
+		bob.Do("click SetUsernamePanel.acceptButton");
+		Both(bob, () => bob.Get("Application.loadedLevel") == "2");
+		alice.Do("call MenuSceneController.OpenBattleMenu");
+		alice.Do("call BattlePanel.RandomMatch");
+		alice.Until(() => PhotonNetwork.room != null);
+		bob.Do("call MenuSceneController.OpenBattleMenu");
+		bob.Do("call BattlePanel.RandomMatch");
+		var room = (RoomPanel) alice.Get("RoomPanel");
+		Both(bob, () => room.opponentNameLabel.text == "Bob" && bob.Get("RoomPanel.opponentNameLabel.text") == "Alice");
+		Assert.True(PhotonNetwork.isMasterClient);
+		int loads = 0;
+		PhotonNetwork.OnEventCall += (code, content, sender) => { if (code == 0) loads++; };
+		alice.Do("click RoomPanel.readyButton");
+		bob.Do("click RoomPanel.readyButton");
+		Both(bob, () => Application.loadedLevel == 3 && bob.Get("Application.loadedLevel") == "3");
+		Both(bob, () => ((TimeCounter) alice.Get("TimeCounter")).isRunning && bob.Get("TimeCounter.isRunning") == "True");
+		Assert.Equal(1, loads);
+		return bob;
+	}
+
+	// Each side picks its actions as a player would (none picked: Recover) and submits.
+	static void Pick(Func<string, string> run, string action) {
+		for (int i = 0; action != null && i < 3; i++) {
+			run("click ActionBar.actionButtons." + i);
+			run("click ActionSelector.buttonGrid.#" + action);
+		}
+		run("click ActionBar.battleButton");
+	}
+
+	// One turn where Alice attacks and Bob defends; then Alice, down to 1 life, recovers while Bob attacks and wins.
+	static void FightToBobsWin(Game alice, Copy bob) {
+		Pick(alice.Do, "FastAttack");
+		Pick(bob.Do, "Defend");
+		var timer = (TimeCounter) alice.Get("TimeCounter");
+		Both(bob, () => !timer.isRunning && bob.Get("TimeCounter.isRunning") == "False");
+		Both(bob, () => timer.isRunning && bob.Get("TimeCounter.isRunning") == "True", 60);
+		PlayerController me = Avatar(alice, "player"), him = Avatar(alice, "opponent");
+		Assert.True(me.hp < me.maxHp);
+		Assert.Equal(me.hp + "/" + him.hp, bob.Get("BattleSceneController.opponent.hp") + "/" + bob.Get("BattleSceneController.player.hp"));
+		bob.Do("call BattleSceneController.opponent.ModifyLife " + (1 - me.hp));
+		me.ModifyLife(1 - me.hp);
+		Pick(alice.Do, null);
+		Pick(bob.Do, "FastAttack");
+		var victory = (VictoryPanel) alice.Get("VictoryPanel");
+		Both(bob, () => victory.gameObject.activeSelf && bob.Get("VictoryPanel.isVictory") == "True", 60);
+		Assert.False(victory.isVictory);
+		Assert.Equal("Hold on while Bob selects one of your items ...", victory.infoLabel.text);
+	}
+
+	[Fact]
+	public void ARandomMatchIsFoughtLiveAndTheWinnerStealsAnItemBehindALock() {
+		using (var alice = new Game()) {
+			MSItem helmet;
+			using (Copy bob = StartMatch(alice, out helmet)) {
+				Assert.Equal(1, UserData.NumRandomMatchesPlayed);
+				FightToBobsWin(alice, bob);
+				Assert.Equal("1", bob.Get("UserData.NumWins"));
+				bob.Do("click VictoryPanel.lootButtons.0");
+				var victory = (VictoryPanel) alice.Get("VictoryPanel");
+				Both(bob, () => victory.itemCards[1].item != null && bob.Get("LockPanel.stolenItem.uid") == helmet.uid);
+				Assert.Equal(helmet.uid, victory.itemCards[1].item.uid);
+				bob.Do("click LockPanel.lockButtons.2");
+				Both(bob, () => victory.infoLabel.text.Contains("taken and locked") && bob.Get("LockPanel.acceptButton.gameObject.activeSelf") == "True");
+				Assert.True(victory.acceptButton.gameObject.activeSelf);
+				SSResult stolen = null;
+				SSService.GetStolenItems(r => stolen = r);
+				alice.Until(() => stolen != null);
+				var row = stolen.data["items"].Single();
+				Assert.Equal(helmet.uid, ItemUtils.Deserialize((string) row["item"]).uid);
+				Assert.True((bool) row["is_victim"]);
+				Assert.Equal("Bob", (string) row["stealer_name"]);
+				bob.Do("click LockPanel.acceptButton");
+				Assert.Equal("2", bob.Get("Application.loadedLevel"));
+			}
+		}
+	}
+}
