@@ -61,6 +61,7 @@ public class LiveMatchTests {
 	// Alice, wearing a helmet (with that many security charges), and Bob match at random, get ready and reach their first turn.
 	static Copy StartMatch(Game alice, out MSItem helmet, float security = 0) {
 		alice.RegisterGuest("Alice");
+		alice.Do("click DailyRewardPanel.collectButton.button");
 		helmet = LootGenerator.CreateItem(1, UserData.CurrentAvatar, EquipmentType.Helmet);
 		if (security > 0) helmet.boosts.Add(new KeyValuePair<string, float>("security", security));
 		AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Helmet, helmet);
@@ -140,6 +141,43 @@ public class LiveMatchTests {
 				Assert.True((bool) row["is_victim"]);
 				Assert.Equal("Bob", (string) row["stealer_name"]);
 				bob.Do("click LockPanel.acceptButton");
+				Assert.Equal("2", bob.Get("Application.loadedLevel"));
+			}
+		}
+	}
+
+	[Fact]
+	public void AProtectedItemIsBlockedAndItsLastSecurityChargeIsUsedUp() {
+		using (var alice = new Game()) {
+			MSItem helmet;
+			using (Copy bob = StartMatch(alice, out helmet, 1)) {
+				FightToBobsWin(alice, bob);
+				Assert.False(helmet.IsProtected());
+				bob.Do("click VictoryPanel.lootButtons.0");
+				var victory = (VictoryPanel) alice.Get("VictoryPanel");
+				Both(bob, () => victory.acceptButton.gameObject.activeSelf && bob.Get("VictoryPanel.acceptButton.gameObject.activeSelf") == "True");
+				Assert.Equal("Bob picked this item but was thwarted by your security booster!", victory.infoLabel.text);
+				Assert.Equal(helmet.uid, victory.itemCards[1].item.uid);
+				Assert.Equal(helmet.uid, bob.Get("VictoryPanel.itemCards.1.item.uid"));
+				Assert.Equal("False", bob.Get("LockPanel.gameObject.activeSelf"));
+				alice.Do("click VictoryPanel.acceptButton");
+				alice.Until(() => Application.loadedLevel == 2);
+				alice.Do("wait 1");
+				Assert.Same(helmet, AvatarSpawner.GetGearForAvatar(UserData.CurrentAvatar)[0]);
+				Assert.Contains("expended their security boosters", alice.PopupMessage());
+			}
+		}
+	}
+
+	[Fact]
+	public void AnOpponentLeavingMidBattleSendsThePlayerBackToTheMenu() {
+		using (var alice = new Game()) {
+			MSItem helmet;
+			using (Copy bob = StartMatch(alice, out helmet)) {
+				bob.Do("key Escape");
+				Both(bob, () => Application.loadedLevel == 2);
+				Assert.Null(PhotonNetwork.room);
+				Assert.Equal("Other player has left the game.", alice.PopupMessage());
 				Assert.Equal("2", bob.Get("Application.loadedLevel"));
 			}
 		}
