@@ -14,7 +14,7 @@ public class LiveMatchTests {
 		readonly Process process;
 		readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
 
-		public Copy(Game game) {
+		public Copy() {
 			Directory.CreateDirectory(saveDir);
 			var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") {
 				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
@@ -65,7 +65,7 @@ public class LiveMatchTests {
 		helmet = LootGenerator.CreateItem(1, UserData.CurrentAvatar, EquipmentType.Helmet);
 		if (security > 0) helmet.boosts.Add(new KeyValuePair<string, float>("security", security));
 		AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Helmet, helmet);
-		var bob = new Copy(alice);
+		var bob = new Copy();
 		bob.Do("wait 2");
 		bob.Do("call ChooseAccountPanel.PlayAsGuest");
 		bob.Do("type SetUsernamePanel.usernameLabel Bob");
