@@ -56,7 +56,6 @@ public static class Scenes {
 		if (c is FriendsRow) ((FriendsRow) c).slots = new FriendButton[2];
 		if (c is ComicPanel) Child<ComicSwipeSensor>(c, "swipeSensor");
 		if (c is TutorialPanel) Child<TutorialSwipeSensor>(c, "swipeSensor");
-		if (c is StashPanel) ((StashPanel) c).wrapContent = Rows<ContendedItemEntry>(c, 10);
 		if (c is GameInvitesPanel) ((GameInvitesPanel) c).wrapContent = Rows<GameInvitationCell>(c, 10);
 		if (c is InvitePanel) ((InvitePanel) c).wrapContent = Rows<FriendsRow>(c, 10);
 
@@ -90,8 +89,20 @@ public static class Scenes {
 		var bots = c as SelectBotPanel;
 		if (bots != null) bots.opponentButtons = Enumerable.Range(0, 10).Select(i => Child<OpponentEntry>(bots, "Opponent" + i)).ToList();
 
+		var stash = c as StashPanel;
+		if (stash != null) {
+			stash.wrapContent = Rows<ContendedItemEntry>(stash, 10);
+			stash.acquireButton = Bubble(stash, "acquireButton", stash.ViewAcquired);
+			stash.lostButton = Bubble(stash, "lostButton", stash.ViewLost);
+		}
+
 		var unlock = c as UnlockPanel;
-		if (unlock != null) unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock, "Lock" + i)).ToList();
+		if (unlock != null) {
+			unlock.lockGrid = Child<UIGrid>(unlock, "lockGrid");
+			unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock.lockGrid, "Lock" + i)).ToList();
+		}
+		var lockButton = c as LockButton;
+		if (lockButton != null) lockButton.button = lockButton.gameObject.AddComponent<UIButton>();
 
 		var shop = c as ShopPanel;
 		if (shop != null) {

@@ -162,6 +162,7 @@ public class ContendedItemEntry : UIWrapContentEntry {
 			MessageDispatcher.SendMessage("RefreshContendedItems");
 			ci.item.isEquipped = false;
 			UserData.AddItem(ci.item);
+			UserData.NumEquipStolen++;
 			SSService.CloudSave();
 		} else if( result.code == 1003 ) {
 			Singleton<PopupController>.Instance.Notify ("Claim Failed", "That item was stolen back by " + ci.victimName + ".");

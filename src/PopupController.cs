@@ -174,7 +174,7 @@ public class PopupController : Singleton<PopupController>
         yesButton.transform.FindChild("Label").GetComponent<UILabel>().text = "Ok";
 
         cancelAction = null;
-        confirmAction = confirmAction;
+        confirmAction = null;
 
 
         GameObject obj = NGUITools.AddChild(popupPanel.gameObject, (GameObject)Resources.Load("ItemCard"));
@@ -240,12 +240,12 @@ public class PopupController : Singleton<PopupController>
 
     public void OnUserConfirm()
     {
+        Clear();
+
         if (confirmAction != null)
         {
             confirmAction();
         }
-
-        Clear();
     }
 
     public void Clear()

@@ -101,6 +101,7 @@ public class UnlockPanel : MonoBehaviour {
 	private void OnConfirmUnlockCost() {
 		if (UserData.Coins >= _unlockCost) {
 			UserData.SpendCurrency(MSCurrency.Credits, _unlockCost);
+			MessageDispatcher.SendMessage("UpdateCurrency");
 			SSService.AttemptUnlock(_ci, _selectedLockColor, OnAttemptUnlock);
 			Singleton<PopupController>.Instance.Wait("Notification", "Attempting to unlock ...");
 		}
