@@ -56,6 +56,7 @@ public static class Scenes {
 		if (c is FriendsRow) ((FriendsRow) c).slots = new FriendButton[2];
 		if (c is ComicPanel) Child<ComicSwipeSensor>(c, "swipeSensor");
 		if (c is TutorialPanel) Child<TutorialSwipeSensor>(c, "swipeSensor");
+		if (c is StashPanel) ((StashPanel) c).wrapContent = Rows<ContendedItemEntry>(c, 10);
 		if (c is GameInvitesPanel) ((GameInvitesPanel) c).wrapContent = Rows<GameInvitationCell>(c, 10);
 		if (c is InvitePanel) ((InvitePanel) c).wrapContent = Rows<FriendsRow>(c, 10);
 
@@ -91,7 +92,6 @@ public static class Scenes {
 
 		var stash = c as StashPanel;
 		if (stash != null) {
-			stash.wrapContent = Rows<ContendedItemEntry>(stash, 10);
 			stash.acquireButton = Bubble(stash, "acquireButton", stash.ViewAcquired);
 			stash.lostButton = Bubble(stash, "lostButton", stash.ViewLost);
 		}

@@ -49,6 +49,7 @@ public class StashTests : IDisposable {
 			Post("steal_item", "token", winnerToken, "victim_id", victimId.ToString(), "item", ItemUtils.Serialize(victimItems[i]), "lock_color", colors[i].ToString());
 		game.Do("call MenuSceneController.OpenStashPanel");
 		game.Until(() => UserData.ContendedItems.Count == colors.Length && ((StashPanel) game.Get("StashPanel")).infoLabel.text != "Retrieving stash ...");
+		game.Do("wait 0.2");
 		return game;
 	}
 
@@ -82,6 +83,7 @@ public class StashTests : IDisposable {
 		using (var winner = Steal(false, 3, MSLockColor.Red, MSLockColor.Blue)) {
 			var stash = (StashPanel) winner.Get("StashPanel");
 			Assert.Equal("2", stash.takenBadge.countLabel.text);
+			Assert.Equal("2", ((ContendedItemsBadge) winner.Get("ContendedItemsBadge")).countLabel.text);
 			Assert.Equal("Stolen from : Victim", Row(winner, 0).contenderNameLabel.text);
 			Assert.StartsWith("Yours in\n0:00:0", Row(winner, 0).timeLeftLabel.text);
 			Assert.False(Row(winner, 0).actionButton.gameObject.activeSelf);
