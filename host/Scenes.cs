@@ -90,8 +90,19 @@ public static class Scenes {
 		var bots = c as SelectBotPanel;
 		if (bots != null) bots.opponentButtons = Enumerable.Range(0, 10).Select(i => Child<OpponentEntry>(bots, "Opponent" + i)).ToList();
 
+		var stash = c as StashPanel;
+		if (stash != null) {
+			stash.acquireButton = Bubble(stash, "acquireButton", stash.ViewAcquired);
+			stash.lostButton = Bubble(stash, "lostButton", stash.ViewLost);
+		}
+
 		var unlock = c as UnlockPanel;
-		if (unlock != null) unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock, "Lock" + i)).ToList();
+		if (unlock != null) {
+			unlock.lockGrid = Child<UIGrid>(unlock, "lockGrid");
+			unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock.lockGrid, "Lock" + i)).ToList();
+		}
+		var lockButton = c as LockButton;
+		if (lockButton != null) lockButton.button = lockButton.gameObject.AddComponent<UIButton>();
 
 		var room = c as RoomPanel;
 		if (room != null) room.readyButton = Bubble(room, "readyButton", room.Ready);
