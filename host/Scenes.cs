@@ -101,6 +101,7 @@ public static class Scenes {
 			unlock.lockGrid = Child<UIGrid>(unlock, "lockGrid");
 			unlock.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(unlock.lockGrid, "Lock" + i)).ToList();
 		}
+
 		var lockButton = c as LockButton;
 		if (lockButton != null) lockButton.button = lockButton.gameObject.AddComponent<UIButton>();
 
