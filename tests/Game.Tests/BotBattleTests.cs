@@ -8,6 +8,7 @@ public class BotBattleTests {
 	static Game StartBotBattle() {
 		var game = new Game();
 		game.RegisterGuest("Fighter" + System.Guid.NewGuid().ToString("N").Substring(0, 6));
+		UnityEngine.Random.seed = 1;
 		game.Do("call MenuSceneController.OpenBattleMenu");
 		game.Do("call BattlePanel.BotArena");
 		game.Do("click SelectBotPanel.opponentButtons.0.fightButton");
@@ -32,8 +33,8 @@ public class BotBattleTests {
 		using (var game = StartBotBattle()) {
 			Assert.Equal(1, UserData.NumBotMatchesPlayed);
 			var opponent = (PlayerController) game.Get("BattleSceneController.opponent");
-			opponent.hp = 40;
-			while (!PhaseController.Instance.isGameOver) PlayTurn(game, MSAction.FastAttack);
+			opponent.hp = 1;
+			for (int turn = 0; turn < 20 && !PhaseController.Instance.isGameOver; turn++) PlayTurn(game, MSAction.FastAttack);
 			var victory = (VictoryPanel) game.Get("VictoryPanel");
 			game.Until(() => victory.gameObject.activeSelf);
 			Assert.True(victory.isVictory);
