@@ -2,16 +2,6 @@ using UnityEngine;
 using Xunit;
 
 public class AccountTests {
-	// A first launch with Facebook: no linked account yet, so the player picks a name.
-	static void RegisterWithFacebook(Game game, string name) {
-		game.Until(() => Application.loadedLevel == 1);
-		game.Do("call ChooseAccountPanel.FacebookConnect");
-		game.Until(() => ((SetUsernamePanel) game.Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
-		game.Do("type SetUsernamePanel.usernameLabel " + name);
-		game.Do("click SetUsernamePanel.acceptButton");
-		game.Until(() => Application.loadedLevel == 2);
-	}
-
 	[Fact]
 	public void GuestRegistersAndReachesTheMenu() {
 		using (var game = new Game()) {
@@ -63,7 +53,7 @@ public class AccountTests {
 	[Fact]
 	public void FacebookRegistersThenRestoresTheAccountOnAnotherDevice() {
 		using (var first = new Game(fbUser: "100:Ann Lee")) {
-			RegisterWithFacebook(first, "Annie");
+			first.RegisterWithFacebook("Annie");
 			Assert.Equal(MSAccountType.Facebook, UserData.AccountType);
 			int id = UserData.AccountId, coins = UserData.Coins = 4321, items = UserData.Items.Count;
 			first.Do("call MenuSceneController.OpenDeveloperPanel");
@@ -109,7 +99,7 @@ public class AccountTests {
 	[Fact]
 	public void AGuestLinkingAnAlreadyLinkedFacebookIdLoadsThatAccount() {
 		using (var owner = new Game(fbUser: "300:Di Ray")) {
-			RegisterWithFacebook(owner, "Dianne");
+			owner.RegisterWithFacebook("Dianne");
 			int ownerId = UserData.AccountId;
 			using (var guest = new Game(fbUser: "300:Di Ray", server: owner.Server)) {
 				guest.RegisterGuest("Guesty");

@@ -15,7 +15,7 @@ public class BuddyMatchTests {
 	[Fact]
 	public void TheHostInvitesAFriendFromTheFriendsList() {
 		using (var game = new Game(fbUser: Ann, fbFriends: "200:Bo Kim,300:Cy Moe,400:Di Ray")) {
-			LogInWithFacebook(game, "Annie");
+			game.RegisterWithFacebook("Annie");
 			RoomPanel room = StartBuddyMatch(game);
 			Assert.Equal(PhotonNetwork.room.name, UserData.RoomName);
 			game.Do("call RoomPanel.OpenInvites");
@@ -76,7 +76,7 @@ public class BuddyMatchTests {
 			host.Until("RoomPanel.hasInvited", "True");
 			string roomName = host.Get("UserData.RoomName").Trim('"');
 
-			LogInWithFacebook(game, "Bobby");
+			game.RegisterWithFacebook("Bobby");
 			var badge = (InviteCountBadge) game.Get("InviteCountBadge");
 			game.Until(() => badge.countObj.activeSelf);
 			Assert.Equal("1", badge.countLabel.text);
@@ -101,7 +101,7 @@ public class BuddyMatchTests {
 	[Fact]
 	public void ARejectedInviteLeavesTheListAndAnInviteToAGoneRoomIsNoLongerValid() {
 		using (var host = new Game(fbUser: Ann, fbFriends: Bo)) {
-			LogInWithFacebook(host, "Annie");
+			host.RegisterWithFacebook("Annie");
 			for (int i = 0; i < 2; i++) {
 				StartBuddyMatch(host);
 				host.Do("call RoomPanel.OpenInvites");
@@ -111,7 +111,7 @@ public class BuddyMatchTests {
 				host.Do("call RoomPanel.Close");
 			}
 			using (var game = new Game(fbUser: Bo, fbFriends: Ann, server: host.Server)) {
-				LogInWithFacebook(game, "Bobby");
+				game.RegisterWithFacebook("Bobby");
 				game.Do("call MenuSceneController.OpenGameInvitesPanel");
 				var invites = (GameInvitesPanel) game.Get("GameInvitesPanel");
 				game.Until(() => invites.scrollView.gameObject.activeSelf);
@@ -145,16 +145,6 @@ public class BuddyMatchTests {
 			Assert.Equal(new[] { 3, 7 }, reminders.Select(n => (int) Math.Round((n.FireDate - DateTime.Now).TotalDays)));
 			Assert.All(reminders, n => Assert.Equal("inactivity", n.UserInfo["data"]));
 		}
-	}
-
-	static void LogInWithFacebook(Game game, string name) {
-		game.Until(() => Application.loadedLevel == 1);
-		game.Do("call ChooseAccountPanel.FacebookConnect");
-		game.Until(() => ((SetUsernamePanel) game.Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
-		game.Do("type SetUsernamePanel.usernameLabel " + name);
-		game.Do("click SetUsernamePanel.acceptButton");
-		game.Until(() => Application.loadedLevel == 2);
-		game.Do("wait 1");
 	}
 
 	static RoomPanel StartBuddyMatch(Game game) {

@@ -65,6 +65,17 @@ public sealed class Game : IDisposable {
 		Do("wait 1");
 	}
 
+	// A first launch with Facebook: no linked account yet, so the player picks a name; in the menu.
+	public void RegisterWithFacebook(string name) {
+		Until(() => Application.loadedLevel == 1);
+		Do("call ChooseAccountPanel.FacebookConnect");
+		Until(() => ((SetUsernamePanel) Get("LoginSceneController.setUsernamePanel")).gameObject.activeSelf);
+		Do("type SetUsernamePanel.usernameLabel " + name);
+		Do("click SetUsernamePanel.acceptButton");
+		Until(() => Application.loadedLevel == 2);
+		Do("wait 1");
+	}
+
 	public string PopupMessage() {
 		return PopupController.Instance.popupPanel.gameObject.activeInHierarchy ? PopupController.Instance.messageLabel.text : null;
 	}
