@@ -106,7 +106,7 @@ public static class Commands {
 
 	static object Call(string path, string args) {
 		int dot = path.LastIndexOf('.');
-		object target = dot > path.IndexOf('.') || FindType(path.Substring(0, dot)).IsSubclassOf(typeof(UnityEngine.Object)) ? Resolve(path.Substring(0, dot)) : FindType(path.Substring(0, dot));
+		object target = Resolve(path.Substring(0, dot));
 		string name = path.Substring(dot + 1);
 		string[] words = args.Length == 0 ? new string[0] : args.Split(' ');
 		Type type = target as Type ?? target.GetType();

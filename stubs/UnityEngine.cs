@@ -75,7 +75,7 @@ namespace UnityEngine {
 		internal static void Enqueue(Component c) { loading.Add(c); }
 
 		// Stands in for the loading of a scene or prefab file: the roots, the table's values, and the serialized
-		// fields that the file would fill. Returns the first root.
+		// fields that the file would fill. Returns a prefab's root (null for a scene).
 		static GameObject Build(Type[] types, bool template, string name = null) {
 			loading = new List<Component>();
 			int firstObject = objects.Count;
@@ -83,20 +83,18 @@ namespace UnityEngine {
 			foreach (var t in types) (prefab ?? new GameObject(t.Name)).AddComponent(t);
 			roots = loading.ToList();
 			for (int i = 0; i < loading.Count; i++) Fill(loading[i]);
-			var built = loading;
 			loading = null;
-			var root = prefab ?? (built.Count > 0 ? built[0].gameObject : null);
 			var made = objects.Skip(firstObject).ToList();
 			if (template) {
 				objects.RemoveRange(firstObject, objects.Count - firstObject);
 				foreach (var go in made) go.template = true;
-				return root;
+				return prefab;
 			}
 			foreach (var go in made) go.live = true;
 			var tree = made.Where(o => o.transform.parent == null).SelectMany(o => o.GetComponentsInChildren<Component>(true)).ToList();
 			foreach (var c in tree) c.Awaken();
 			foreach (var c in tree) c.Refresh();
-			return root;
+			return null;
 		}
 
 		static void Fill(Component c) {

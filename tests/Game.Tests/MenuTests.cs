@@ -10,7 +10,7 @@ public class MenuTests {
 	[Fact]
 	public void TheMenuCyclesTheAvatarsWithTheirStatsAndGear() {
 		using (var game = new Game()) {
-			Enter(game, "Mira");
+			game.RegisterGuest("Mira");
 			MSItem glove = AddItem(MSAvatar.Small, EquipmentType.Gauntlet);
 			glove.stats = new List<KeyValuePair<string, float>> { new KeyValuePair<string, float>("atk", 9) };
 			AvatarSpawner.SetGearForAvatar(MSAvatar.Small, EquipmentType.Gauntlet, glove);
@@ -52,7 +52,7 @@ public class MenuTests {
 	[Fact]
 	public void TheInventoryComparesEquipsAndUnequipsOnTheChosenAvatar() {
 		using (var game = new Game()) {
-			Enter(game, "Wren");
+			game.RegisterGuest("Wren");
 			MSItem glove = AddItem(MSAvatar.Muscular, EquipmentType.Gauntlet);
 			AvatarPanel panel = OpenInventory(game, 2, "Gauntlets");
 			Assert.Equal(MSAvatar.Muscular, UserData.CurrentAvatar);
@@ -82,7 +82,7 @@ public class MenuTests {
 	[Fact]
 	public void EquipThenUnequipAcrossASaveReload() {
 		using (var first = new Game()) {
-			Enter(first, "Rhea");
+			first.RegisterGuest("Rhea");
 			MSItem glove = AddItem(MSAvatar.AllRounder, EquipmentType.Gauntlet);
 			OpenInventory(first, 0, "Gauntlets");
 			first.Do("click " + SlotOf(glove));
@@ -110,7 +110,7 @@ public class MenuTests {
 	[Fact]
 	public void ABoosterAugmentsTheEquippedItemOnceConfirmed() {
 		using (var game = new Game()) {
-			Enter(game, "Bea");
+			game.RegisterGuest("Bea");
 			MSItem glove = AddItem(MSAvatar.AllRounder, EquipmentType.Gauntlet), booster = GauntletBooster(), spare = GauntletBooster();
 			AvatarPanel panel = OpenInventory(game, 0, "Gauntlets");
 			game.Do("click " + SlotOf(glove));
@@ -141,7 +141,7 @@ public class MenuTests {
 	[Fact]
 	public void DiscardingAndSortingTheInventory() {
 		using (var game = new Game()) {
-			Enter(game, "Dex");
+			game.RegisterGuest("Dex");
 			MSItem helm = AddItem(MSAvatar.AllRounder, EquipmentType.Helmet), worn = AddItem(MSAvatar.AllRounder, EquipmentType.Helmet);
 			AvatarPanel panel = OpenInventory(game, 0, "Helmets");
 			game.Do("click AvatarPanel.sellButton");
@@ -171,7 +171,7 @@ public class MenuTests {
 	[Fact]
 	public void RecordsShowTheLifetimeCounters() {
 		using (var game = new Game()) {
-			Enter(game, "Rex");
+			game.RegisterGuest("Rex");
 			UserData.NumBotMatchesPlayed = 3;
 			UserData.NumWinsPiper = 2;
 			UserData.GemsSpent = 9;
@@ -185,7 +185,7 @@ public class MenuTests {
 	[Fact]
 	public void TheOptionsToggleSoundAndMusicAndRunTheCheats() {
 		using (var game = new Game()) {
-			Enter(game, "Opal");
+			game.RegisterGuest("Opal");
 			game.Do("call MenuSceneController.OpenDeveloperPanel");
 			DeveloperPanel options = DeveloperPanel.Instance;
 			Assert.Equal("Sound FX Enabled", options.soundBtn.label.text);
@@ -231,12 +231,6 @@ public class MenuTests {
 			Assert.False(ES2.Exists(UserData.FileName));
 			Assert.Equal("Save data deleted - restart app to see changes.", game.PopupMessage());
 		}
-	}
-
-	// A new guest in the menu, once its first frames (the daily reward's panel) have run.
-	static void Enter(Game game, string name) {
-		game.RegisterGuest(name);
-		game.Do("wait 1");
 	}
 
 	static MSItem AddItem(MSAvatar avatar, EquipmentType type) {

@@ -15,14 +15,8 @@ public class QuestTests {
 		game.Do("wait 0.3");
 	}
 
-	// A fresh guest in the menu, past the first frames (where the daily reward opens over everything).
-	static void Register(Game game, string name) {
-		game.RegisterGuest(name);
-		game.Do("wait 1");
-	}
-
 	static ComicPanel OpenFirstChapter(Game game) {
-		Register(game, "Reader");
+		game.RegisterGuest("Reader");
 		UserData.QuestsUnlocked = 1;
 		game.Do("call MenuSceneController.OpenQuestPanel");
 		game.Do("click QuestPanel.questButtons.0");
@@ -32,7 +26,7 @@ public class QuestTests {
 	[Fact]
 	public void QuestsUnlockOnTheirRecordAndTheButtonsAndLocksFollow() {
 		using (var game = new Game()) {
-			Register(game, "Quinn");
+			game.RegisterGuest("Quinn");
 			game.Do("call MenuSceneController.OpenQuestPanel");
 			var quests = (QuestPanel) game.Get("QuestPanel");
 			Assert.Equal("Next quest : Complete 10 buddy matches (0/10)", quests.infoLabel.text);
@@ -100,7 +94,7 @@ public class QuestTests {
 	[Fact]
 	public void TheTutorialPagesThroughItsSixPages() {
 		using (var game = new Game()) {
-			Register(game, "Newbie");
+			game.RegisterGuest("Newbie");
 			game.Do("call MenuSceneController.OpenTutorialPanel");
 			var tutorial = (TutorialPanel) game.Get("TutorialPanel");
 			Assert.Equal("o.....", Dots(tutorial.pageDots));

@@ -14,7 +14,6 @@ public class ShopTests {
 
 	static ShopPanel Shop(Game game, string name) {
 		game.RegisterGuest(name);
-		game.Do("wait 1");
 		game.Do("call MenuSceneController.OpenShopPanel");
 		return (ShopPanel) game.Get("MenuSceneController.shopPanel");
 	}
