@@ -68,14 +68,17 @@ public static class Commands {
 		return result == null ? "" : " -> " + Describe(result);
 	}
 
-	// The object a path names: <Type>[.field|.property|.index|.#child...]; a Type alone names its live object, or the static class.
+	// The object a path names: <Type>[.field|.property|.index|.#child...]; a Type alone names its live object, or the static class (or a component's class, for its static members).
 	public static object Resolve(string path) {
 		string[] parts = path.Split('.');
 		Type type = FindType(parts[0]);
 		object current = type;
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) {
 			current = UnityEngine.Object.FindObjectsOfType(type, true).OrderBy(o => ((Component) o).gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
-			if (current == null) throw new Exception("no " + parts[0] + " in the scene");
+			// With none in the scene, the class itself still names its static members.
+			bool isStatic = parts.Length > 1 && type.GetMember(parts[1], All & ~BindingFlags.Instance).Length > 0;
+			if (current == null && !isStatic) throw new Exception("no " + parts[0] + " in the scene");
+			current = current ?? type;
 		}
 		foreach (string part in parts.Skip(1)) current = Step(current, part);
 		return current;

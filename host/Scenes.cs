@@ -85,6 +85,7 @@ public static class Scenes {
 				button.filter = (CategoryFilter) (1 << i);
 			}
 			avatars.wrapContent = Rows<InventoryRow>(avatars, 13);
+			avatars.statsPanel = Child<StatsPanel>(avatars, "StatsPanel");
 		}
 
 		var bots = c as SelectBotPanel;

@@ -1,6 +1,8 @@
 // Stand-in for the Facebook SDK: sign-in as the user FB_USER ("id:name"), whose friends are FB_FRIENDS ("id:name,id:name"); answers come next frame.
+// Like the real SDK it keeps the sign-in on the device: the signed-in id is remembered in the save folder until LogOut.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -47,7 +49,14 @@ namespace Facebook.Unity {
 					catch (Exception e) { Debug.LogException(e); }
 				}
 			};
-			Engine.WorldReset += () => { answers.Clear(); IsInitialized = false; LogOut(); };
+			Engine.WorldReset += () => { answers.Clear(); IsInitialized = false; SignIn(null); };
+		}
+
+		static string Remembered { get { return Path.Combine(Application.persistentDataPath, "fb_login"); } }
+
+		static void SignIn(string[] signedIn) {
+			user = signedIn;
+			AccessToken.CurrentAccessToken = user == null ? null : new AccessToken { UserId = user[0] };
 		}
 
 		static void Answer(Action answer) { answers.Add(new KeyValuePair<int, Action>(Time.frameCount, answer)); }
@@ -60,13 +69,21 @@ namespace Facebook.Unity {
 		}
 
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null) {
-			Answer(() => { IsInitialized = true; if (onInitComplete != null) onInitComplete(); });
+			Answer(() => {
+				IsInitialized = true;
+				var named = Users("FB_USER").FirstOrDefault();
+				if (named != null && File.Exists(Remembered) && File.ReadAllText(Remembered) == named[0]) SignIn(named);
+				if (onInitComplete != null) onInitComplete();
+			});
 		}
 
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) {
 			Answer(() => {
-				user = Users("FB_USER").FirstOrDefault();
-				AccessToken.CurrentAccessToken = user == null ? null : new AccessToken { UserId = user[0] };
+				SignIn(Users("FB_USER").FirstOrDefault());
+				if (user != null) {
+					Directory.CreateDirectory(Application.persistentDataPath);
+					File.WriteAllText(Remembered, user[0]);
+				}
 				var result = new Result { Cancelled = user == null };
 				result.RawResult = user == null ? "{\"cancelled\":true}" : new JObject { { "user_id", user[0] } }.ToString(Formatting.None);
 				Debug.Log("[fb] login " + (user == null ? "cancelled (no FB_USER)" : "as " + user[0] + " " + user[1]));
@@ -75,8 +92,8 @@ namespace Facebook.Unity {
 		}
 
 		public static void LogOut() {
-			user = null;
-			AccessToken.CurrentAccessToken = null;
+			SignIn(null);
+			File.Delete(Remembered);
 		}
 
 		public static void ActivateApp() { Debug.Log("[fb] ActivateApp"); }

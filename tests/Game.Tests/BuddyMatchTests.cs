@@ -56,6 +56,25 @@ public class BuddyMatchTests {
 		}
 	}
 
+	// The restarts run as the host in its own process, as a player would start it again.
+	[Fact]
+	public void AFacebookPlayerStaysSignedInAfterARestart() {
+		using (var first = new Game(fbUser: "500:Fi Ona", fbFriends: "600:Gus")) {
+			first.RegisterWithFacebook("Fiona");
+			using (var again = new OtherCopy("500:Fi Ona", "600:Gus", first.SaveDir)) {
+				again.Until("Application.loadedLevel", "2");
+				again.Until("UserData.FBName", "\"Fi Ona\"");
+				again.Do("call MenuSceneController.OpenBattleMenu");
+				again.Do("call BattlePanel.BuddyMatch");
+				again.Until("RoomPanel.gameObject.activeSelf", "True");
+			}
+			using (var signedOut = new OtherCopy(null, null, first.SaveDir)) {
+				signedOut.Until("Application.loadedLevel", "2");
+				Assert.Equal("False", signedOut.Get("FB.IsLoggedIn"));
+			}
+		}
+	}
+
 	// The host runs in another process, so that its room lives while the friend joins it.
 	[Fact]
 	public void TheFriendAcceptsTheInviteAndJoinsTheHostsRoom() {
@@ -176,13 +195,16 @@ public class BuddyMatchTests {
 	// Another copy of the game: the host program in its own process, against this test's server, one answer line per command.
 	sealed class OtherCopy : IDisposable {
 		readonly Process process;
-		readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
+		readonly string saveDir;
+		readonly bool ownsSaveDir;
 
-		public OtherCopy(string fbUser, string fbFriends) {
-			Directory.CreateDirectory(saveDir);
+		// In a new save folder, or in the one given.
+		public OtherCopy(string fbUser, string fbFriends, string saveDir = null) {
+			ownsSaveDir = saveDir == null;
+			this.saveDir = saveDir ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"))).FullName;
 			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") {
 				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-			start.Environment["GAME_SAVE_DIR"] = saveDir;
+			start.Environment["GAME_SAVE_DIR"] = this.saveDir;
 			start.Environment["GAME_SERVER"] = Environment.GetEnvironmentVariable("GAME_SERVER");
 			start.Environment["FB_USER"] = fbUser;
 			start.Environment["FB_FRIENDS"] = fbFriends;
@@ -217,7 +239,7 @@ public class BuddyMatchTests {
 			if (!process.HasExited) process.Kill(true);
 			process.WaitForExit(10000);
 			process.Dispose();
-			Directory.Delete(saveDir, true);
+			if (ownsSaveDir) Directory.Delete(saveDir, true);
 		}
 	}
 }
