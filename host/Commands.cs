@@ -76,8 +76,8 @@ public static class Commands {
 		if (typeof(UnityEngine.Object).IsAssignableFrom(type)) {
 			current = UnityEngine.Object.FindObjectsOfType(type, true).OrderBy(o => ((Component) o).gameObject.activeInHierarchy ? 0 : 1).FirstOrDefault();
 			// With none in the scene, the class itself still names its static members.
-			bool isStatic = parts.Length > 1 && type.GetMember(parts[1], All & ~BindingFlags.Instance).Length > 0;
-			if (current == null && !isStatic) throw new Exception("no " + parts[0] + " in the scene");
+			if (current == null && (parts.Length < 2 || type.GetMember(parts[1], All & ~BindingFlags.Instance).Length == 0))
+				throw new Exception("no " + parts[0] + " in the scene");
 			current = current ?? type;
 		}
 		foreach (string part in parts.Skip(1)) current = Step(current, part);
