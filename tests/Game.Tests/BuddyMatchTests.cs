@@ -1,7 +1,5 @@
 using System;
 using System.Collections;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using Microsoft.AspNetCore.Builder;
@@ -63,7 +61,7 @@ public class BuddyMatchTests {
 			first.RegisterWithFacebook("Fiona");
 			using (var again = new OtherCopy("500:Fi Ona", "600:Gus", first.SaveDir)) {
 				again.Until("Application.loadedLevel", "2");
-				again.Until("UserData.FBName", "\"Fi Ona\"");
+				again.Until("UserData.FBName", "Fi Ona");
 				again.Do("call MenuSceneController.OpenBattleMenu");
 				again.Do("call BattlePanel.BuddyMatch");
 				again.Until("RoomPanel.gameObject.activeSelf", "True");
@@ -93,7 +91,7 @@ public class BuddyMatchTests {
 			host.Until("InvitePanel.wrapContent.#Row0.#0.activeSelf", "True");
 			host.Do("click InvitePanel.wrapContent.#Row0.#slots 0.#inviteButton");
 			host.Until("RoomPanel.hasInvited", "True");
-			string roomName = host.Get("UserData.RoomName").Trim('"');
+			string roomName = host.Get("UserData.RoomName");
 
 			game.RegisterWithFacebook("Bobby");
 			var badge = (InviteCountBadge) game.Get("InviteCountBadge");
@@ -113,7 +111,7 @@ public class BuddyMatchTests {
 			Assert.Empty(Stored(game, "invites"));
 			Assert.Equal("Annie", room.opponentNameLabel.text);
 			host.Until("PhotonNetwork.room.playerCount", "2");
-			host.Until("RoomPanel.opponentNameLabel.text", "\"Bobby\"");
+			host.Until("RoomPanel.opponentNameLabel.text", "Bobby");
 		}
 	}
 
@@ -190,56 +188,5 @@ public class BuddyMatchTests {
 
 	static string Field(object entry, string name) {
 		return (string) entry.GetType().GetField(name).GetValue(entry);
-	}
-
-	// Another copy of the game: the host program in its own process, against this test's server, one answer line per command.
-	sealed class OtherCopy : IDisposable {
-		readonly Process process;
-		readonly string saveDir;
-		readonly bool ownsSaveDir;
-
-		// In a new save folder, or in the one given.
-		public OtherCopy(string fbUser, string fbFriends, string saveDir = null) {
-			ownsSaveDir = saveDir == null;
-			this.saveDir = saveDir ?? Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"))).FullName;
-			var start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") {
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-			start.Environment["GAME_SAVE_DIR"] = this.saveDir;
-			start.Environment["GAME_SERVER"] = Environment.GetEnvironmentVariable("GAME_SERVER");
-			start.Environment["FB_USER"] = fbUser;
-			start.Environment["FB_FRIENDS"] = fbFriends;
-			process = Process.Start(start);
-			process.ErrorDataReceived += (sender, e) => { };
-			process.BeginErrorReadLine();
-		}
-
-		public string Do(string command) {
-			process.StandardInput.WriteLine(command);
-			var answer = process.StandardOutput.ReadLineAsync();
-			Assert.True(answer.Wait(TimeSpan.FromSeconds(60)), "no answer to " + command);
-			Assert.NotNull(answer.Result);
-			Assert.DoesNotContain("error:", answer.Result);
-			return answer.Result;
-		}
-
-		public string Get(string path) {
-			string answer = Do("get " + path);
-			return answer.Substring(answer.IndexOf(" = ") + 3);
-		}
-
-		// Runs its frames until the value is as given, for at most 20 engine seconds.
-		public void Until(string path, string value) {
-			for (int i = 0; Get(path) != value; i++) {
-				Assert.True(i < 40, path + " is not " + value);
-				Do("wait 0.5");
-			}
-		}
-
-		public void Dispose() {
-			if (!process.HasExited) process.Kill(true);
-			process.WaitForExit(10000);
-			process.Dispose();
-			if (ownsSaveDir) Directory.Delete(saveDir, true);
-		}
 	}
 }

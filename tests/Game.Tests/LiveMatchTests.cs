@@ -1,6 +1,4 @@
 using System;
-using System.Diagnostics;
-using System.IO;
 using System.Linq;
 using System.Collections.Generic;
 using UnityEngine;
@@ -9,45 +7,8 @@ using Xunit;
 // Two copies of the game in a live match: the test's own (Alice, the room's master) and a second host process (Bob),
 // each with its own save folder, against one server stand-in. Alice is the one who loses.
 public class LiveMatchTests {
-	// The second copy: the host as a child process, driven by typed commands.
-	sealed class Copy : IDisposable {
-		readonly Process process;
-		readonly string saveDir = Path.Combine(Path.GetTempPath(), "game-" + Guid.NewGuid().ToString("N"));
-
-		public Copy() {
-			Directory.CreateDirectory(saveDir);
-			var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\"") {
-				RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
-			info.Environment["GAME_SAVE_DIR"] = saveDir;
-			info.Environment["GAME_SERVER"] = Environment.GetEnvironmentVariable("GAME_SERVER");
-			info.Environment.Remove("FB_USER");
-			process = Process.Start(info);
-			process.ErrorDataReceived += (s, e) => { };
-			process.BeginErrorReadLine();
-		}
-
-		public void Send(string command) { process.StandardInput.WriteLine(command); process.StandardInput.Flush(); }
-
-		public string Read() {
-			var line = process.StandardOutput.ReadLineAsync();
-			Assert.True(line.Wait(60000), "the second copy did not answer");
-			Assert.DoesNotContain("error:", line.Result);
-			return line.Result;
-		}
-
-		public string Do(string command) { Send(command); return Read(); }
-
-		public string Get(string path) { return Do("get " + path).Substring(path.Length + 3).Trim('"'); }
-
-		public void Dispose() {
-			try { process.Kill(true); } catch (Exception) { }
-			process.Dispose();
-			try { Directory.Delete(saveDir, true); } catch (Exception) { }
-		}
-	}
-
 	// Runs both copies half a second at a time until the condition holds.
-	static void Both(Copy bob, Func<bool> condition, float seconds = 30) {
+	static void Both(OtherCopy bob, Func<bool> condition, float seconds = 30) {
 		for (float t = 0; !condition(); t += 0.5f) {
 			Assert.True(t < seconds, "timed out");
 			bob.Send("wait 0.5");
@@ -59,13 +20,13 @@ public class LiveMatchTests {
 	static PlayerController Avatar(Game alice, string which) { return (PlayerController) alice.Get("BattleSceneController." + which); }
 
 	// Alice, wearing a helmet (with that many security charges), and Bob match at random, get ready and reach their first turn.
-	static Copy StartMatch(Game alice, out MSItem helmet, float security = 0) {
+	static OtherCopy StartMatch(Game alice, out MSItem helmet, float security = 0) {
 		alice.RegisterGuest("Alice");
 		alice.Do("click DailyRewardPanel.collectButton.button");
 		helmet = LootGenerator.CreateItem(1, UserData.CurrentAvatar, EquipmentType.Helmet);
 		if (security > 0) helmet.boosts.Add(new KeyValuePair<string, float>("security", security));
 		AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Helmet, helmet);
-		var bob = new Copy();
+		var bob = new OtherCopy();
 		bob.Do("wait 2");
 		bob.Do("call ChooseAccountPanel.PlayAsGuest");
 		bob.Do("type SetUsernamePanel.usernameLabel Bob");
@@ -99,7 +60,7 @@ public class LiveMatchTests {
 	}
 
 	// One turn where Alice attacks and Bob defends; then Alice, down to 1 life, recovers while Bob attacks and wins.
-	static void FightToBobsWin(Game alice, Copy bob) {
+	static void FightToBobsWin(Game alice, OtherCopy bob) {
 		Pick(alice.Do, "FastAttack");
 		Pick(bob.Do, "Defend");
 		var timer = (TimeCounter) alice.Get("TimeCounter");
@@ -122,7 +83,7 @@ public class LiveMatchTests {
 	public void ARandomMatchIsFoughtLiveAndTheWinnerStealsAnItemBehindALock() {
 		using (var alice = new Game()) {
 			MSItem helmet;
-			using (Copy bob = StartMatch(alice, out helmet)) {
+			using (OtherCopy bob = StartMatch(alice, out helmet)) {
 				Assert.Equal(1, UserData.NumRandomMatchesPlayed);
 				FightToBobsWin(alice, bob);
 				Assert.Equal("1", bob.Get("UserData.NumWins"));
@@ -150,7 +111,7 @@ public class LiveMatchTests {
 	public void AProtectedItemIsBlockedAndItsLastSecurityChargeIsUsedUp() {
 		using (var alice = new Game()) {
 			MSItem helmet;
-			using (Copy bob = StartMatch(alice, out helmet, 1)) {
+			using (OtherCopy bob = StartMatch(alice, out helmet, 1)) {
 				FightToBobsWin(alice, bob);
 				Assert.False(helmet.IsProtected());
 				bob.Do("click VictoryPanel.lootButtons.0");
@@ -173,7 +134,7 @@ public class LiveMatchTests {
 	public void AnOpponentLeavingMidBattleSendsThePlayerBackToTheMenu() {
 		using (var alice = new Game()) {
 			MSItem helmet;
-			using (Copy bob = StartMatch(alice, out helmet)) {
+			using (OtherCopy bob = StartMatch(alice, out helmet)) {
 				bob.Do("key Escape");
 				Both(bob, () => Application.loadedLevel == 2);
 				Assert.Null(PhotonNetwork.room);
