@@ -113,6 +113,7 @@ public static class Scenes {
 		if (locks != null) {
 			locks.lockButtons = Enumerable.Range(0, 6).Select(i => Child<LockButton>(locks, "Lock" + i)).ToList();
 			locks.acceptButton = Bubble(locks, "acceptButton", locks.ReturnToMenu);
+			locks.acceptButton.gameObject.SetActive(false); // shown once the item is locked
 		}
 
 		var shop = c as ShopPanel;

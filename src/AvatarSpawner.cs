@@ -75,6 +75,11 @@ public class AvatarSpawner : MonoBehaviour
         stats.recovery = jobj.Value<float>("baseRecovery");
         stats.cc = jobj.Value<float>("baseCritChance");
         stats.cd = jobj.Value<float>("baseCritDmg");
+        stats.stamina = 6;
+        stats.fastAttackCost = 2;
+        stats.strongAttackCost = 3;
+        stats.defendCost = 1;
+        stats.stamina_recovery = 3;
 
         List<MSItem> items = AvatarSpawner.GetGearForAvatar(avatar);
 
@@ -93,18 +98,18 @@ public class AvatarSpawner : MonoBehaviour
     public static void SetGearForAvatar(MSAvatar avatar, CategoryFilter filter, MSItem item)
     {
         List<MSItem> items = AvatarSpawner.GetGearForAvatar(avatar);
-        item.isEquipped = true;
         if (items[FilterToEquipIndex(filter)] != null)
             items[FilterToEquipIndex(filter)].isEquipped = false;
+        item.isEquipped = true;
         items[FilterToEquipIndex(filter)] = item;
     }
 
     public static void SetGearForAvatar(MSAvatar avatar, EquipmentType type, MSItem item)
     {
         List<MSItem> items = AvatarSpawner.GetGearForAvatar(avatar);
-        item.isEquipped = true;
         if (items[EquipTypeToEquipIndex(type)] != null)
             items[EquipTypeToEquipIndex(type)].isEquipped = false;
+        item.isEquipped = true;
         items[EquipTypeToEquipIndex(type)] = item;
     }
 

@@ -132,6 +132,9 @@ public class BattleSceneController : SceneSingleton<BattleSceneController>
     }
     public void NextMatch()
     {
+        if(UserData.RoomType == MSRoomType.LiveVS)
+            PhotonNetwork.Disconnect();
+
         UserData.RoomType = MSRoomType.Bot;
         UserData.NextMap = ListExtensions.RandomEnumValue<MSMap>();
         Application.LoadLevel(3);

@@ -97,14 +97,12 @@ public class LockPanel : MonoBehaviour
             evOptions.Receivers = ExitGames.Client.Photon.ReceiverGroup.Others;
             // Reliable event 10 goes only to the other clients, not to this one.
             PhotonNetwork.RaiseEvent(10, null, true, evOptions);
+            ShowButtons();
         }
         else
         {
             Singleton<PopupController>.Instance.Notify("Notification", "Error contacting item server.", OnResend, "Resend Data");
         }
-
-        // Runs after both success and failure, so the accept button appears either way.
-        ShowButtons();
     }
 
     private void OnResend()

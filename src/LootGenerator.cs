@@ -45,6 +45,10 @@ public class LootGenerator
         {
             // give gems
             int gems = Mathf.CeilToInt(UnityEngine.Random.Range(.5f * powerRating, powerRating));
+            if (gems < 1)
+            {
+                gems = 1;
+            }
 
             return gems;
         }
@@ -708,7 +712,7 @@ public class LootGenerator
             }
             else
             {
-                rolled = UnityEngine.Random.Range(minRoll, maxRoll);
+                rolled = UnityEngine.Random.Range(minRoll, maxRoll + 1);
             }
 
             var statKeyValuePair = new KeyValuePair<string, float>(stat, rolled);

@@ -42,7 +42,7 @@ public class MSItem
                 statsString += ",";
             }
             KeyValuePair<string, float> statRoll = stats[i];
-            statsString += string.Format("{0}#{1}", statRoll.Key, statRoll.Value.ToString());
+            statsString += string.Format("{0}#{1}", statRoll.Key, statRoll.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         return statsString;
     }
@@ -58,7 +58,7 @@ public class MSItem
                 boostsString += ",";
             }
             KeyValuePair<string, float> statRoll = boosts[i];
-            boostsString += string.Format("{0}#{1}", statRoll.Key, statRoll.Value.ToString());
+            boostsString += string.Format("{0}#{1}", statRoll.Key, statRoll.Value.ToString(System.Globalization.CultureInfo.InvariantCulture));
         }
         return boostsString;
     }

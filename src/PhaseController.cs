@@ -399,6 +399,7 @@ public class PhaseController : SceneSingleton<PhaseController>
     IEnumerator Sequence_AttackBeforeRecover_Phase2() {
         defender.Recover();
         yield return new WaitForSeconds(1f);
+        attacker.SetFistTrailEmit(false);
         SceneSingleton<CutsceneManager>.Instance.Standby();
         AdvancePhaseSequence();
     }

@@ -67,7 +67,10 @@ public class SelectBotPanel : SceneSingleton<SelectBotPanel>
         if (!_hasFreeRefresh)
         {
             timeSpanTillRefresh = timeSpanTillRefresh - new System.TimeSpan(0, 0, 1);
-            refreshTimeLabel.text = string.Format("Free Refresh available in\n{0:00}:{1:00}", timeSpanTillRefresh.Minutes, timeSpanTillRefresh.Seconds);
+            if (timeSpanTillRefresh.TotalSeconds <= 0)
+                checkRefreshTime();
+            else
+                refreshTimeLabel.text = string.Format("Free Refresh available in\n{0:00}:{1:00}", timeSpanTillRefresh.Minutes, timeSpanTillRefresh.Seconds);
         }
     }
 
@@ -127,9 +130,10 @@ public class SelectBotPanel : SceneSingleton<SelectBotPanel>
             {
                 itemCount++;
                 avgTier += item.tier;
-                break;
             }
         }
+        if (itemCount > 0)
+            avgTier /= itemCount;
 
         var botList = AvatarSpawner.RollBotList(avgTier);
         UserData.BotList = botList;
@@ -152,7 +156,15 @@ public class SelectBotPanel : SceneSingleton<SelectBotPanel>
 
     void onRefreshWithGems()
     {
-        UserData.SpendCurrency(MSCurrency.Gems, 10);
-        refreshBots();
+        if (UserData.Gems >= 10)
+        {
+            UserData.SpendCurrency(MSCurrency.Gems, 10);
+            MessageDispatcher.SendMessage("UpdateCurrency");
+            refreshBots();
+        }
+        else
+        {
+            Singleton<PopupController>.Instance.NotEnoughCurrency(MSCurrency.Gems);
+        }
     }
 }

@@ -100,8 +100,6 @@ public class UnlockPanel : MonoBehaviour {
 
 	private void OnConfirmUnlockCost() {
 		if (UserData.Coins >= _unlockCost) {
-			UserData.SpendCurrency(MSCurrency.Credits, _unlockCost);
-			MessageDispatcher.SendMessage("UpdateCurrency");
 			SSService.AttemptUnlock(_ci, _selectedLockColor, OnAttemptUnlock);
 			Singleton<PopupController>.Instance.Wait("Notification", "Attempting to unlock ...");
 		}
@@ -119,6 +117,8 @@ public class UnlockPanel : MonoBehaviour {
 	private void OnAttemptUnlock(SSResult result) {
 		Singleton<PopupController>.Instance.Clear();
 		if (result.code == 0) {
+			UserData.SpendCurrency(MSCurrency.Credits, _unlockCost);
+			MessageDispatcher.SendMessage("UpdateCurrency");
 			for (int i = 0; i < 6; i++) {
 				if (lockButtons[i].lockColor == _selectedLockColor) {
 					lockButtons[i]	.Disable();

@@ -86,6 +86,37 @@ public class BotBattleTests {
 		}
 	}
 
+	static string Names() { return string.Join(",", UserData.BotList.Select(b => b.name)); }
+
+	[Fact]
+	public void TheBotListIsRolledFromTheAverageGearTierFreeOnceTheCountdownEndsThenForGems() {
+		using (var game = new Game()) {
+			game.RegisterGuest("Refresher");
+			AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Helmet, LootGenerator.CreateItem(1, UserData.CurrentAvatar, EquipmentType.Helmet));
+			AvatarSpawner.SetGearForAvatar(UserData.CurrentAvatar, EquipmentType.Gauntlet, LootGenerator.CreateItem(5, UserData.CurrentAvatar, EquipmentType.Gauntlet));
+			UserData.LastBotRefresh = System.DateTime.UtcNow.AddSeconds(1.5 - SelectBotPanel.FreeRefreshDelay);
+			game.Do("call MenuSceneController.OpenBattleMenu");
+			game.Do("call BattlePanel.BotArena");
+			var bots = (SelectBotPanel) game.Get("SelectBotPanel");
+			game.Until(() => bots.refreshTimeLabel.text == "Free Refresh available", 1000);
+			game.Do("call SelectBotPanel.Refresh");
+			Assert.Equal(4, UserData.BotList.SelectMany(b => b.items).Where(i => i != null).Max(i => i.tier));
+			string names = Names();
+			UserData.Gems = 15;
+			game.Do("call SelectBotPanel.Refresh");
+			game.Do("click PopupController.yesButton");
+			Assert.NotEqual(names, Names());
+			Assert.Equal(5, UserData.Gems);
+			Assert.Equal("5", ((ResourcesCounter) game.Get("ResourcesCounter")).gemLabel.text);
+			names = Names();
+			game.Do("call SelectBotPanel.Refresh");
+			game.Do("click PopupController.yesButton");
+			Assert.Equal("You don't have enough gems to complete that action.", game.PopupMessage());
+			Assert.Equal(names, Names());
+			Assert.Equal(5, UserData.Gems);
+		}
+	}
+
 	[Fact]
 	public void AFullInventoryRefusesABattle() {
 		using (var game = new Game()) {

@@ -1,7 +1,5 @@
 using System;
-using System.Collections;
 using System.Linq;
-using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using VoxelBusters.NativePlugins;
@@ -27,9 +25,9 @@ public class BuddyMatchTests {
 			Assert.True(room.hasInvited);
 			Assert.False(room.inviteButton.activeSelf);
 			Assert.Equal("Waiting for\nDi Ray...", room.queueTimeLabel.text);
-			object invite = Stored(game, "invites").Single();
+			object invite = game.Stored("invites").Single();
 			Assert.Equal(new[] { "400", UserData.RoomName, "Ann Lee", "100" },
-				new[] { "ReceiverFbId", "GameId", "SenderName", "SenderFbId" }.Select(f => Field(invite, f)));
+				new[] { "ReceiverFbId", "GameId", "SenderName", "SenderFbId" }.Select(f => Game.Field(invite, f)));
 		}
 	}
 
@@ -108,7 +106,7 @@ public class BuddyMatchTests {
 			game.Until(() => room.gameObject.activeSelf && PhotonNetwork.room.playerCount == 2);
 			Assert.Equal(roomName, PhotonNetwork.room.name);
 			Assert.Empty(SSService.gameInvites);
-			Assert.Empty(Stored(game, "invites"));
+			Assert.Empty(game.Stored("invites"));
 			Assert.Equal("Annie", room.opponentNameLabel.text);
 			host.Until("PhotonNetwork.room.playerCount", "2");
 			host.Until("RoomPanel.opponentNameLabel.text", "Bobby");
@@ -145,7 +143,7 @@ public class BuddyMatchTests {
 				game.Until(() => invites.infoLabel.text == "No pending duel invites.");
 				Assert.True(invites.gameObject.activeSelf);
 				Assert.Null(PhotonNetwork.room);
-				Assert.Empty(Stored(game, "invites"));
+				Assert.Empty(game.Stored("invites"));
 			}
 		}
 	}
@@ -155,7 +153,7 @@ public class BuddyMatchTests {
 		using (var game = new Game()) {
 			game.RegisterGuest("Alice");
 			Assert.NotEmpty(SSService.RemoteNotificationToken);
-			Assert.Equal(SSService.RemoteNotificationToken, Field(Stored(game, "accounts").Single(), "DeviceToken"));
+			Assert.Equal(SSService.RemoteNotificationToken, Game.Field(game.Stored("accounts").Single(), "DeviceToken"));
 			Application.LoadLevel(2);
 			game.Do("wait 1");
 			var reminders = NPBinding.NotificationService.localNotifications.Select(n => n.Value).ToList();
@@ -178,15 +176,5 @@ public class BuddyMatchTests {
 
 	static GameInvitationCell Cell(Game game, int row) {
 		return ((GameObject) game.Get("GameInvitesPanel.wrapContent.#Row" + row)).GetComponent<GameInvitationCell>();
-	}
-
-	// What the server stand-in keeps: its list of that name, and a field of one entry.
-	static object[] Stored(Game game, string list) {
-		object state = ((IApplicationBuilder) game.Server).Properties["state"];
-		return ((IEnumerable) state.GetType().GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state)).Cast<object>().ToArray();
-	}
-
-	static string Field(object entry, string name) {
-		return (string) entry.GetType().GetField(name).GetValue(entry);
 	}
 }

@@ -1,6 +1,9 @@
 // Starts the game as the host does, against the server stand-in on a free loopback port, in a new save folder.
 using System;
+using System.Collections;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using Xunit;
@@ -74,6 +77,16 @@ public sealed class Game : IDisposable {
 		Do("click SetUsernamePanel.acceptButton");
 		Until(() => Application.loadedLevel == 2);
 		Do("wait 1");
+	}
+
+	// What the server stand-in keeps: its list of that name, and a field of one entry.
+	public object[] Stored(string list) {
+		object state = ((IApplicationBuilder) Server).Properties["state"];
+		return ((IEnumerable) state.GetType().GetField(list, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(state)).Cast<object>().ToArray();
+	}
+
+	public static string Field(object entry, string name) {
+		return (string) entry.GetType().GetField(name).GetValue(entry);
 	}
 
 	public string PopupMessage() {

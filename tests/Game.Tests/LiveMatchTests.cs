@@ -91,7 +91,15 @@ public class LiveMatchTests {
 				var victory = (VictoryPanel) alice.Get("VictoryPanel");
 				Both(bob, () => victory.itemCards[1].item != null && bob.Get("LockPanel.stolenItem.uid") == helmet.uid);
 				Assert.Equal(helmet.uid, victory.itemCards[1].item.uid);
+				object account = alice.Stored("accounts").Single(a => Game.Field(a, "Username") == "Bob");
+				var token = account.GetType().GetField("Token");
+				string bobsToken = (string) token.GetValue(account);
+				token.SetValue(account, "expired");
 				bob.Do("click LockPanel.lockButtons.2");
+				Both(bob, () => bob.Get("PopupController.messageLabel.text") == "Error contacting item server.");
+				Assert.Equal("False", bob.Get("LockPanel.acceptButton.gameObject.activeSelf"));
+				token.SetValue(account, bobsToken);
+				bob.Do("click PopupController.yesButton");
 				Both(bob, () => victory.infoLabel.text.Contains("taken and locked") && bob.Get("LockPanel.acceptButton.gameObject.activeSelf") == "True");
 				Assert.True(victory.acceptButton.gameObject.activeSelf);
 				SSResult stolen = null;

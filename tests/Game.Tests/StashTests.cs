@@ -162,9 +162,12 @@ public class StashTests : IDisposable {
 	public void AnUnlockAfterTheWindowIsRefused() {
 		using (var victim = Steal(true, 3, MSLockColor.Green)) {
 			OpenLost(victim);
+			Try(victim, MSLockColor.Red);
+			int coins = UserData.Coins = 1500;
 			Expire(victim);
 			Try(victim, MSLockColor.Green);
 			Assert.Equal("Stealback period has expired.", victim.PopupMessage());
+			Assert.Equal(coins, UserData.Coins);
 			victim.Do("wait 0.5");
 			victim.Do("click StashPanel.lostButton");
 			Assert.DoesNotContain(UserData.Items, i => i.uid == victimItems[0].uid);
