@@ -64,6 +64,10 @@ public class ChooseAccountPanel : MonoBehaviour
 
             LoadCloudSave();
         }
+        else
+        {
+            Singleton<PopupController>.Instance.Notify("Notification", "Error contacting login server.", null, "Ok");
+        }
     }
     
     private void LoadCloudSave()

@@ -75,7 +75,6 @@ public class FacebookService : Singleton<FacebookService>
         if (FB.IsInitialized)
         {
             FB.ActivateApp();
-            InitCallback(true);
         }
         
         InitCallback(FB.IsInitialized);
@@ -126,7 +125,7 @@ public class FacebookService : Singleton<FacebookService>
             ThirdPartyId = (string)info["third_party_id"];
         }
         if (LoginCallback != null)
-            LoginCallback(true);
+            LoginCallback(!string.IsNullOrEmpty(result.RawResult));
     }
 
     private static void OnInviteFriend(IAppRequestResult result)
@@ -154,15 +153,18 @@ public class FacebookService : Singleton<FacebookService>
     private static void OnLoadFriends(IGraphResult result)
     {
         Friends = new List<FBFriend>();
+        JArray data = null;
         if (!string.IsNullOrEmpty(result.RawResult))
         {
             JObject main = JObject.Parse(result.RawResult);
-            JArray data = (JArray)main["data"];
-
+            data = main["data"] as JArray;
+        }
+        if (data != null)
+        {
             List<FBFriend> friends = JsonConvert.DeserializeObject<List<FBFriend>>(data.ToString());
             Friends = friends;
         }
-        LoadFriendsCallback(true);
+        LoadFriendsCallback(data != null);
     }
     #endregion
 }

@@ -18,6 +18,8 @@ public class FriendButton : MonoBehaviour
 		realNameLabel.text = friend.name;
 
 		EventDelegate.Set( inviteButton.onClick, Invite );
+
+		RetrieveUserPicture();
 	}
 
 	void RetrieveUserPicture()
@@ -30,6 +32,8 @@ public class FriendButton : MonoBehaviour
 
 	void onRetrieveUserPicture( HTTPRequest request, HTTPResponse response )
 	{
+		if (response == null)
+			return;
 		Texture2D userPicture = new Texture2D (0, 0);
 		userPicture.LoadImage( response.Data );
 

@@ -66,6 +66,8 @@ public class GameInvitationCell : UIWrapContentEntry
 	
 	void OnRetrieveUserPicture( HTTPRequest request, HTTPResponse response )
 	{
+		if (response == null)
+			return;
 		Texture2D userPicture = new Texture2D (0, 0);
 		userPicture.LoadImage( response.Data );
 		

@@ -104,7 +104,7 @@ public class PhotonService : Singleton<PhotonService> {
 
 	public bool IsPlayerReady() {
 		ExitGames.Client.Photon.Hashtable playerCustomProperties = PhotonNetwork.player.customProperties;
-		return (bool)playerCustomProperties["ready"];
+		return (bool)(playerCustomProperties["ready"] ?? false);
 	}
 
 	public void SetPlayerReady(bool ready) {
@@ -115,14 +115,14 @@ public class PhotonService : Singleton<PhotonService> {
 
 	public bool IsOpponentReady() {
 		if (PhotonNetwork.room == null || Opponent() == null) return false;
-		return (bool)Opponent().customProperties["ready"];
+		return (bool)(Opponent().customProperties["ready"] ?? false);
 	}
 
 	public bool IsMatchReady() {
 		if (PhotonNetwork.room == null) return false;
 		bool ready = true;
 		foreach (PhotonPlayer player in PhotonNetwork.playerList) {
-			if (!(bool)(player.customProperties ["ready"])) ready = false;
+			if (!(bool)(player.customProperties ["ready"] ?? false)) ready = false;
 		}
 		return ready;
 	}

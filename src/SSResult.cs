@@ -6,7 +6,13 @@ public class SSResult {
 	public JObject data;
 	public byte[] binaryData;
 
+	// No answer (the request failed) is code -1 with empty data.
 	public SSResult(string json) {
+		if (json == null) {
+			code = -1;
+			data = new JObject();
+			return;
+		}
 		JObject obj = JObject.Parse(json);
 		code = (int) obj["code"];
 		data = obj["data"] as JObject;

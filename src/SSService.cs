@@ -112,7 +112,7 @@ public static class SSService {
     }
 
 	static void OnUpdateUser (HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (UpdateUserCallback != null)
             UpdateUserCallback(result);
@@ -138,7 +138,7 @@ public static class SSService {
     }
 
     static void OnSendRemoteNotification(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (SendRemoteNotificationCallback != null)
             SendRemoteNotificationCallback(result);
@@ -161,7 +161,7 @@ public static class SSService {
     }
 
     static void OnSendInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (SendInviteCallback != null)
             SendInviteCallback(result);
@@ -176,7 +176,7 @@ public static class SSService {
     }
 
     static void OnCheckInvites(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if(result.code == 0) {
             JArray array = (JArray)result.data["invites"];
@@ -197,7 +197,7 @@ public static class SSService {
     }
 
     static void OnAcceptInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
     }
 
     public static void RejectInvite (InvitationEntity entity, string action = null, System.Action<SSResult> callback = null) {
@@ -210,7 +210,7 @@ public static class SSService {
     }
 
     static void OnRejectInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
     }
 
     #endregion
@@ -229,9 +229,10 @@ public static class SSService {
     }
 
     static void OnGetAccessToken(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
-        AccessToken = (string)result.data["token"];
+        if (result.code == 0)
+            AccessToken = (string)result.data["token"];
         OnGetAccessTokenCallback(result);
 
         Debug.Log("SSService Access Token received");
@@ -254,7 +255,7 @@ public static class SSService {
     }
 
     static void OnRegister(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if(result.code == 0) {
             TemporaryAccountId = (int)result.data["account_id"];
@@ -275,7 +276,7 @@ public static class SSService {
     }
 
     static void OnCheckFBExists(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         OnCheckFBExistsCallback(result);
     }
@@ -293,7 +294,7 @@ public static class SSService {
     }
 
     static void OnConnectAccountToFacebook(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (result.code == 0) {
             if (result.data["token"] != null) {
@@ -328,7 +329,7 @@ public static class SSService {
     }
 
     static void OnSteal(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (StealCallback != null)
             StealCallback(result);
@@ -343,7 +344,7 @@ public static class SSService {
     }
 
     static void OnGetStolenItems(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (result.code == 0) {
             UserData.InitContendedItems(result.data);
@@ -364,7 +365,7 @@ public static class SSService {
     }
 
     static void OnAttemptUnlock(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (AttemptUnlockCallback != null)
             AttemptUnlockCallback(result);
@@ -380,7 +381,7 @@ public static class SSService {
     }
 
     static void OnClaimItem(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (ClaimItemCallback != null)
             ClaimItemCallback(result);
@@ -403,7 +404,7 @@ public static class SSService {
     }
 
     static void OnAcknowledgeItem(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (AcknowledgeItemCallback != null)
             AcknowledgeItemCallback(result);
@@ -427,7 +428,7 @@ public static class SSService {
     }
 
     static void OnCloudSave(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response.DataAsText);
+        SSResult result = new SSResult(response != null ? response.DataAsText : null);
 
         if (OnCloudSaveCallback != null)
             OnCloudSaveCallback(result);
@@ -458,6 +459,8 @@ public static class SSService {
                 OnGetCloudSaveCallback(result);
         }
         catch (Exception e) {
+            if (OnGetCloudSaveCallback != null)
+                OnGetCloudSaveCallback(new SSResult((string)null));
             Debug.LogWarning(string.Format("Corrupted save file for : {0} ({1})", UserData.AccountId, UserData.Username));
         }
 

@@ -61,18 +61,14 @@ namespace BestHTTP {
 		}
 
 		// Calls back the requests sent in an earlier frame, waiting for their answers, so that a round trip takes one frame.
-		// SSService reads every answer's text, so a request that could not reach its server gets, instead of no response,
-		// the game server's error answer as text and no data.
+		// A request that could not reach its server gets no response (null), as with the real library.
 		static void Tick() {
 			foreach (var r in sent.ToArray()) {
 				if (r.frame >= Time.frameCount || !sent.Remove(r)) continue;
 				((IAsyncResult) r.task).AsyncWaitHandle.WaitOne();
-				HTTPResponse response;
+				HTTPResponse response = null;
 				if (r.task.Status == TaskStatus.RanToCompletion) response = r.task.Result;
-				else {
-					Debug.LogWarning("HTTP " + r.uri + " failed: " + (r.task.Exception == null ? "cancelled" : r.task.Exception.GetBaseException().Message));
-					response = new HTTPResponse(null) { DataAsText = "{\"code\":-1,\"data\":{}}" };
-				}
+				else Debug.LogWarning("HTTP " + r.uri + " failed: " + (r.task.Exception == null ? "cancelled" : r.task.Exception.GetBaseException().Message));
 				if (r.callback == null) continue;
 				try { r.callback(r, response); }
 				catch (Exception e) { Debug.LogException(e); }

@@ -51,6 +51,24 @@ public class AccountTests {
 	}
 
 	[Fact]
+	public void WithTheServerUnreachableTheLoginSaysSo() {
+		using (var first = new Game(fbUser: "100:Ann Lee")) {
+			first.RegisterGuest("Bob");
+			string token = SSService.AccessToken;
+			first.Server.StopAsync().Wait();
+			using (var again = new Game(fbUser: "100:Ann Lee", server: first.Server, saveDir: first.SaveDir)) {
+				again.Until(() => again.PopupMessage() == "Error contacting login server.");
+				Assert.Equal(token, SSService.AccessToken);
+				Assert.True(((ChooseAccountPanel) again.Get("LoginSceneController.chooseAccountPanel")).gameObject.activeSelf);
+				again.Do("click PopupController.yesButton");
+				again.Do("call ChooseAccountPanel.FacebookConnect");
+				again.Until(() => again.PopupMessage() == "Error contacting login server.");
+				Assert.Equal(1, Application.loadedLevel);
+			}
+		}
+	}
+
+	[Fact]
 	public void FacebookRegistersThenRestoresTheAccountOnAnotherDevice() {
 		using (var first = new Game(fbUser: "100:Ann Lee")) {
 			first.RegisterWithFacebook("Annie");
