@@ -27,17 +27,17 @@ public class AvatarInfoPanel : MonoBehaviour
         showInfo = !showInfo;
         if(showInfo)
         {
-            DOTween.Kill(playerLabel.alpha);
-            DOTween.Kill(opponentLabel.alpha);
-            DOTween.To(() => playerLabel.alpha, x => playerLabel.alpha = x, 1, 0.3f);
-            DOTween.To(() => opponentLabel.alpha, x => opponentLabel.alpha = x, 1, 0.3f);
+            DOTween.Kill(playerLabel);
+            DOTween.Kill(opponentLabel);
+            DOTween.To(() => playerLabel.alpha, x => playerLabel.alpha = x, 1, 0.3f).SetTarget(playerLabel);
+            DOTween.To(() => opponentLabel.alpha, x => opponentLabel.alpha = x, 1, 0.3f).SetTarget(opponentLabel);
         }
         else
         {
-            DOTween.Kill(playerLabel.alpha);
-            DOTween.Kill(opponentLabel.alpha);
-            DOTween.To(() => playerLabel.alpha, x => playerLabel.alpha = x, 0, 0.3f);
-            DOTween.To(() => opponentLabel.alpha, x => opponentLabel.alpha = x, 0, 0.3f);
+            DOTween.Kill(playerLabel);
+            DOTween.Kill(opponentLabel);
+            DOTween.To(() => playerLabel.alpha, x => playerLabel.alpha = x, 0, 0.3f).SetTarget(playerLabel);
+            DOTween.To(() => opponentLabel.alpha, x => opponentLabel.alpha = x, 0, 0.3f).SetTarget(opponentLabel);
 
         }
     }

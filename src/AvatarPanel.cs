@@ -223,9 +223,9 @@ public class AvatarPanel : SceneSingleton<AvatarPanel> {
 	void UpdateItemCamera() {
 		CategoryFilter filter;
 		if (currentFilter == CategoryFilter.Boosters) {
-			filter = currentFilter;
-		} else {
 			filter = currentBoostFilter;
+		} else {
+			filter = currentFilter;
 		}
 
 		switch (filter) {

@@ -215,5 +215,9 @@ public class DeveloperPanel : SceneSingleton< DeveloperPanel >
 
 			Singleton< PopupController >.Instance.Notify( "Notification", "Your save data will now be synced across devices.", null, "Ok" );
 		}
+		else
+		{
+			Singleton< PopupController >.Instance.Notify( "Notification", "Error syncing account data.", null, "Ok" );
+		}
 	}
 }

@@ -161,7 +161,7 @@ public class PopupController : Singleton<PopupController>
         messageLabel.transform.localPosition = new Vector3(0, 0, 0);
 
         titleLabel.text = "Item";
-        messageLabel.text = string.Empty;
+        messageLabel.text = message;
         shade.gameObject.SetActive(true);
         popupPanel.gameObject.SetActive(true);
 
@@ -261,6 +261,7 @@ public class PopupController : Singleton<PopupController>
         {
             GameObject.Destroy(additionalObjs[i]);
         }
+        additionalObjs.Clear();
 
         shade.gameObject.SetActive(false);
         popupPanel.gameObject.SetActive(false);

@@ -16,6 +16,11 @@ public class ResourcesCounter : MonoBehaviour
         Refresh();
     }
 
+    void OnDisable()
+    {
+        MessageDispatcher.RemoveListener("UpdateCurrency", this.OnSpendCurrency);
+    }
+
     void OnSpendCurrency(IMessage message) 
     {
         this.Refresh();

@@ -445,6 +445,7 @@ public static class SSService {
     }
 
     static void OnGetCloudSave(HTTPRequest request, HTTPResponse response) {
+        byte[] localSave = ES2.Exists("Save") ? ES2.LoadRaw("Save") : null;
         try {
             SSResult result = new SSResult(response.Data);
 
@@ -459,9 +460,11 @@ public static class SSService {
                 OnGetCloudSaveCallback(result);
         }
         catch (Exception e) {
+            if (localSave != null)
+                ES2.SaveRaw(localSave, "Save");
+            Debug.LogWarning(string.Format("Corrupted save file for : {0} ({1})", UserData.AccountId, UserData.Username));
             if (OnGetCloudSaveCallback != null)
                 OnGetCloudSaveCallback(new SSResult((string)null));
-            Debug.LogWarning(string.Format("Corrupted save file for : {0} ({1})", UserData.AccountId, UserData.Username));
         }
 
     }

@@ -28,6 +28,7 @@ namespace DG.Tweening {
 			return this;
 		}
 		public Tweener SetUpdate(bool isIndependentUpdate) { unscaled = isIndependentUpdate; return this; }
+		public Tweener SetTarget(object target) { this.target = target; return this; }
 		public Tweener OnComplete(TweenCallback action) { onComplete = action; return this; }
 
 		// Stops it; with complete, it first jumps to its end and calls OnComplete.

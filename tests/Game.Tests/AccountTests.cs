@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -125,6 +126,22 @@ public class AccountTests {
 				guest.Do("call DeveloperPanel.FacebookConnect");
 				guest.Until(() => UserData.AccountId == ownerId && guest.PopupMessage() == "Your save data will now be synced across devices.");
 				Assert.Equal("Dianne", UserData.Username);
+			}
+		}
+	}
+
+	[Fact]
+	public void LinkingToAnAccountWhoseCloudSaveIsCorruptSaysTheSyncFailed() {
+		using (var owner = new Game(fbUser: "300:Di Ray")) {
+			owner.RegisterWithFacebook("Dianne");
+			object account = owner.Stored("accounts").Single();
+			account.GetType().GetField("Save").SetValue(account, new byte[] { 1, 2, 3 });
+			using (var guest = new Game(fbUser: "300:Di Ray", server: owner.Server)) {
+				guest.RegisterGuest("Guesty");
+				guest.Do("call MenuSceneController.OpenDeveloperPanel");
+				guest.Do("call DeveloperPanel.FacebookConnect");
+				guest.Until(() => guest.PopupMessage() == "Error syncing account data.");
+				Assert.Equal("Guesty", UserData.Username);
 			}
 		}
 	}

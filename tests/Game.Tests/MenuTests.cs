@@ -118,6 +118,8 @@ public class MenuTests {
 			game.Do("press AvatarPanel.#Boosters");
 			game.Do("press AvatarPanel.boosterCategoryButtons.1");
 			Assert.Same(glove, panel.equippedSlot.item);
+			game.Do("wait 0.5");
+			Assert.Equal(90f, panel.itemCam.transform.localEulerAngles.y, 1);
 			game.Do("click " + SlotOf(booster));
 			int count = UserData.Items.Count;
 			game.Do("click AvatarPanel.boostButton.button");
