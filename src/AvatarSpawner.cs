@@ -66,20 +66,7 @@ public class AvatarSpawner : MonoBehaviour
 
     public static AvatarStats CalculateDerivedStatsWithItem(MSAvatar avatar, MSItem selectedItem)
     {
-        JObject jobj = GameResources.GetAvatarObj(avatar);
-
-        AvatarStats stats = new AvatarStats();
-        stats.hp = jobj.Value<int>("baseHp");
-        stats.atk = jobj.Value<int>("baseAtk");
-        stats.def = jobj.Value<float>("baseDef");
-        stats.recovery = jobj.Value<float>("baseRecovery");
-        stats.cc = jobj.Value<float>("baseCritChance");
-        stats.cd = jobj.Value<float>("baseCritDmg");
-        stats.stamina = 6;
-        stats.fastAttackCost = 2;
-        stats.strongAttackCost = 3;
-        stats.defendCost = 1;
-        stats.stamina_recovery = 3;
+        AvatarStats stats = AvatarSpawner.CalculateBaseStats(avatar);
 
         List<MSItem> items = AvatarSpawner.GetGearForAvatar(avatar);
 

@@ -1,3 +1,4 @@
+using BestHTTP;
 using Newtonsoft.Json.Linq;
 
 // A game server answer: {"code":..,"data":{..}}, or the raw bytes of a save file.
@@ -6,7 +7,10 @@ public class SSResult {
 	public JObject data;
 	public byte[] binaryData;
 
-	// No answer (the request failed) is code -1 with empty data.
+	// As BestHTTP hands it over: no response (the request failed) is code -1 with empty data.
+	public SSResult(HTTPResponse response) : this(response != null ? response.DataAsText : null) {
+	}
+
 	public SSResult(string json) {
 		if (json == null) {
 			code = -1;

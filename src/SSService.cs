@@ -112,7 +112,7 @@ public static class SSService {
     }
 
 	static void OnUpdateUser (HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (UpdateUserCallback != null)
             UpdateUserCallback(result);
@@ -138,7 +138,7 @@ public static class SSService {
     }
 
     static void OnSendRemoteNotification(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (SendRemoteNotificationCallback != null)
             SendRemoteNotificationCallback(result);
@@ -161,7 +161,7 @@ public static class SSService {
     }
 
     static void OnSendInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (SendInviteCallback != null)
             SendInviteCallback(result);
@@ -176,7 +176,7 @@ public static class SSService {
     }
 
     static void OnCheckInvites(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if(result.code == 0) {
             JArray array = (JArray)result.data["invites"];
@@ -197,7 +197,7 @@ public static class SSService {
     }
 
     static void OnAcceptInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
     }
 
     public static void RejectInvite (InvitationEntity entity, string action = null, System.Action<SSResult> callback = null) {
@@ -210,7 +210,7 @@ public static class SSService {
     }
 
     static void OnRejectInvite(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
     }
 
     #endregion
@@ -229,7 +229,7 @@ public static class SSService {
     }
 
     static void OnGetAccessToken(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (result.code == 0)
             AccessToken = (string)result.data["token"];
@@ -255,7 +255,7 @@ public static class SSService {
     }
 
     static void OnRegister(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if(result.code == 0) {
             TemporaryAccountId = (int)result.data["account_id"];
@@ -276,7 +276,7 @@ public static class SSService {
     }
 
     static void OnCheckFBExists(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         OnCheckFBExistsCallback(result);
     }
@@ -294,7 +294,7 @@ public static class SSService {
     }
 
     static void OnConnectAccountToFacebook(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (result.code == 0) {
             if (result.data["token"] != null) {
@@ -329,7 +329,7 @@ public static class SSService {
     }
 
     static void OnSteal(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (StealCallback != null)
             StealCallback(result);
@@ -344,7 +344,7 @@ public static class SSService {
     }
 
     static void OnGetStolenItems(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (result.code == 0) {
             UserData.InitContendedItems(result.data);
@@ -365,7 +365,7 @@ public static class SSService {
     }
 
     static void OnAttemptUnlock(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (AttemptUnlockCallback != null)
             AttemptUnlockCallback(result);
@@ -381,7 +381,7 @@ public static class SSService {
     }
 
     static void OnClaimItem(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (ClaimItemCallback != null)
             ClaimItemCallback(result);
@@ -404,7 +404,7 @@ public static class SSService {
     }
 
     static void OnAcknowledgeItem(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (AcknowledgeItemCallback != null)
             AcknowledgeItemCallback(result);
@@ -428,7 +428,7 @@ public static class SSService {
     }
 
     static void OnCloudSave(HTTPRequest request, HTTPResponse response) {
-        SSResult result = new SSResult(response != null ? response.DataAsText : null);
+        SSResult result = new SSResult(response);
 
         if (OnCloudSaveCallback != null)
             OnCloudSaveCallback(result);
