@@ -58,7 +58,7 @@ public class ActionBar : SceneSingleton<ActionBar>
 
     public void OnEventCall(byte eventCode, object content, int senderID)
     {
-        if (eventCode == 5)
+        if (eventCode == (byte) PhotonEvent.ActionOverride)
             OverrideAction((ExitGames.Client.Photon.Hashtable)content);
     }
 

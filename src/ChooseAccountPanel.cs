@@ -44,13 +44,13 @@ public class ChooseAccountPanel : MonoBehaviour
     {
         // Code 0 means no save is linked to this Facebook account, so the player picks a new
         // username. Code 3 means a save exists and is restored.
-        if(result.code == 0)
+        if(result.code == ErrorCode.None)
         {
             Singleton<PopupController>.Instance.Clear();
 
             SceneSingleton<LoginSceneController>.Instance.SetUsername(MSAccountType.Facebook);
         }
-        else if(result.code == 3)
+        else if(result.code == ErrorCode.Conflict)
         {
             Debug.Log("Syncing remote save");
 

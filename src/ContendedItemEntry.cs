@@ -158,7 +158,7 @@ public class ContendedItemEntry : UIWrapContentEntry {
 	void OnClaimContendedItem(SSResult result) {
 		Singleton<PopupController>.Instance.Clear();
 		
-		if( result.code == 0 ) {
+		if( result.code == ErrorCode.None ) {
 			MessageDispatcher.SendMessage("RefreshContendedItems");
 			ci.item.isEquipped = false;
 			UserData.AddItem(ci.item);
@@ -172,7 +172,7 @@ public class ContendedItemEntry : UIWrapContentEntry {
 	}
 	
 	void OnAcknowledgeItem(SSResult result) {
-		if( result.code == 0 ) {
+		if( result.code == ErrorCode.None ) {
 			MessageDispatcher.SendMessage("RefreshContendedItems");
 		}
 	}

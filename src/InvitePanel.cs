@@ -45,7 +45,7 @@ public class InvitePanel : MonoBehaviour {
 
     void OnDidInviteFriend(SSResult result)
     {
-        if (result.code == 0)
+        if (result.code == ErrorCode.None)
         {
             this.Close();
             PopupController.Instance.Notify("Notification", "Invite sent! The invite will be remain valid until you leave this room.", null, "Ok");

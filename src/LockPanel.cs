@@ -89,14 +89,14 @@ public class LockPanel : MonoBehaviour
         Singleton<PopupController>.Instance.Clear();
 
         // Only code 0 counts as success; any other code offers a resend.
-        if (result.code == 0)
+        if (result.code == ErrorCode.None)
         {
             AudioController.Play("phase_win");
 
             RaiseEventOptions evOptions = new RaiseEventOptions();
             evOptions.Receivers = ExitGames.Client.Photon.ReceiverGroup.Others;
-            // Reliable event 10 goes only to the other clients, not to this one.
-            PhotonNetwork.RaiseEvent(10, null, true, evOptions);
+            // The reliable event goes only to the other clients, not to this one.
+            PhotonNetwork.RaiseEvent((byte) MultiplayerEvents.LiveDefeatWinnerPickedLockColor, null, true, evOptions);
             ShowButtons();
         }
         else

@@ -54,7 +54,7 @@ public class LoginSceneController : SceneSingleton<LoginSceneController> {
 	}
 
 	void OnGetSSAccessToken(SSResult result) {
-		if (result.code == 0) {
+		if (result.code == ErrorCode.None) {
 			if (isReconnectingAccount) {
 				Singleton<PopupController>.Instance.Wait("Notification", "Loading save data ...");
 				SSService.GetCloudSave(OnGetCloudSave);
@@ -84,7 +84,7 @@ public class LoginSceneController : SceneSingleton<LoginSceneController> {
 
 	void OnGetStolenItems(SSResult result) {
 		Singleton<PopupController>.Instance.Clear();
-		if (result.code == 0) {
+		if (result.code == ErrorCode.None) {
 			LoginSucceed();
 		}
 		else {

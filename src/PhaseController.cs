@@ -37,12 +37,12 @@ public class PhaseController : SceneSingleton<PhaseController>
 
 
     public void OnEventCall(byte eventCode, object content, int senderID) {
-        if (eventCode == 1) { BeginPhases(); }        
-        else if (eventCode == 3) { StartPhase((Hashtable)content); } 
-        else if (eventCode == 4) { BeginNewTurn(); } 
-        else if (eventCode == 2) { ActionSubmitted(); }
-        else if (eventCode == 6) { WonBattle(); }
-        else if (eventCode == 7) { LostBattle(); }
+        if (eventCode == (byte) PhotonEvent.BeginPhases) { BeginPhases(); }        
+        else if (eventCode == (byte) PhotonEvent.StartPhase) { StartPhase((Hashtable)content); } 
+        else if (eventCode == (byte) PhotonEvent.BeginNewTurn) { BeginNewTurn(); } 
+        else if (eventCode == (byte) PhotonEvent.SubmitActions) { ActionSubmitted(); }
+        else if (eventCode == (byte) PhotonEvent.WonBattle) { WonBattle(); }
+        else if (eventCode == (byte) PhotonEvent.LostBattle) { LostBattle(); }
     }
 
 
@@ -76,7 +76,7 @@ public class PhaseController : SceneSingleton<PhaseController>
             RaiseEventOptions eventOptions = new RaiseEventOptions {
                 Receivers = ReceiverGroup.All
             };
-            PhotonNetwork.RaiseEvent(2, null, true, eventOptions);
+            PhotonNetwork.RaiseEvent((byte) PhotonEvent.SubmitActions, null, true, eventOptions);
         }
     }
 
@@ -94,7 +94,7 @@ public class PhaseController : SceneSingleton<PhaseController>
             RaiseEventOptions eventOptions = new RaiseEventOptions {
                 Receivers = ReceiverGroup.All
             };
-            PhotonNetwork.RaiseEvent(1, null, true, eventOptions);
+            PhotonNetwork.RaiseEvent((byte) PhotonEvent.BeginPhases, null, true, eventOptions);
         }
     }
 
@@ -167,13 +167,13 @@ public class PhaseController : SceneSingleton<PhaseController>
                     RaiseEventOptions eventOptions = new RaiseEventOptions {
                         Receivers = ReceiverGroup.Others
                     };
-                    PhotonNetwork.RaiseEvent(7, null, true, eventOptions);
+                    PhotonNetwork.RaiseEvent((byte) PhotonEvent.LostBattle, null, true, eventOptions);
                 } else {
                     LostBattle();
                     RaiseEventOptions eventOptions = new RaiseEventOptions {
                         Receivers = ReceiverGroup.Others
                     };
-                    PhotonNetwork.RaiseEvent(6, null, true, eventOptions);
+                    PhotonNetwork.RaiseEvent((byte) PhotonEvent.WonBattle, null, true, eventOptions);
                 }
             }
         }
@@ -201,7 +201,7 @@ public class PhaseController : SceneSingleton<PhaseController>
             RaiseEventOptions eventOptions = new RaiseEventOptions {
                 Receivers = ReceiverGroup.All,
             };
-            PhotonNetwork.RaiseEvent(4, null, true, eventOptions);
+            PhotonNetwork.RaiseEvent((byte) PhotonEvent.BeginNewTurn, null, true, eventOptions);
         }
     }
 
@@ -243,7 +243,7 @@ public class PhaseController : SceneSingleton<PhaseController>
                 RaiseEventOptions eventOptions = new RaiseEventOptions {
                     Receivers = ReceiverGroup.Others
                 };
-                PhotonNetwork.RaiseEvent(5, content, true, eventOptions);
+                PhotonNetwork.RaiseEvent((byte) PhotonEvent.ActionOverride, content, true, eventOptions);
             }
             BroadcastStartPhase(); // Only MasterClient broadcasts
         }        
@@ -260,7 +260,7 @@ public class PhaseController : SceneSingleton<PhaseController>
             RaiseEventOptions eventOptions = new RaiseEventOptions {
                 Receivers = ReceiverGroup.All
             };
-            PhotonNetwork.RaiseEvent(3, content, true, eventOptions);
+            PhotonNetwork.RaiseEvent((byte) PhotonEvent.StartPhase, content, true, eventOptions);
         } else if (roomType == MSRoomType.Bot) {
             StartPhase(content);
         }

@@ -111,7 +111,7 @@ public class RoomPanel : MonoBehaviour
 
     public void OnEventCall(byte eventCode, object content, int senderID)
     {
-        if (eventCode == 0)
+        if (eventCode == (byte) PhotonEvent.LoadBattle)
         {
             loadBattle();
         }
@@ -166,7 +166,7 @@ public class RoomPanel : MonoBehaviour
             eventOptions.Receivers = ReceiverGroup.All;
 
             // Raise event to begin game
-            PhotonNetwork.RaiseEvent(0, null, true, eventOptions);
+            PhotonNetwork.RaiseEvent((byte) PhotonEvent.LoadBattle, null, true, eventOptions);
         }
     }
 

@@ -23,7 +23,7 @@ public class SSResult {
 	}
 
 	public SSResult(byte[] raw) {
-		code = 0;
+		code = ErrorCode.None;
 		binaryData = raw;
 	}
 }

@@ -178,7 +178,7 @@ public static class SSService {
     static void OnCheckInvites(HTTPRequest request, HTTPResponse response) {
         SSResult result = new SSResult(response);
 
-        if(result.code == 0) {
+        if(result.code == ErrorCode.None) {
             JArray array = (JArray)result.data["invites"];
             gameInvites = JsonConvert.DeserializeObject<List<InvitationEntity>>(array.ToString());
         }
@@ -231,7 +231,7 @@ public static class SSService {
     static void OnGetAccessToken(HTTPRequest request, HTTPResponse response) {
         SSResult result = new SSResult(response);
 
-        if (result.code == 0)
+        if (result.code == ErrorCode.None)
             AccessToken = (string)result.data["token"];
         OnGetAccessTokenCallback(result);
 
@@ -257,7 +257,7 @@ public static class SSService {
     static void OnRegister(HTTPRequest request, HTTPResponse response) {
         SSResult result = new SSResult(response);
 
-        if(result.code == 0) {
+        if(result.code == ErrorCode.None) {
             TemporaryAccountId = (int)result.data["account_id"];
             UserData.AccountId = TemporaryAccountId;
         }
@@ -296,7 +296,7 @@ public static class SSService {
     static void OnConnectAccountToFacebook(HTTPRequest request, HTTPResponse response) {
         SSResult result = new SSResult(response);
 
-        if (result.code == 0) {
+        if (result.code == ErrorCode.None) {
             if (result.data["token"] != null) {
                 AccessToken = (string)result.data["token"];
                 Debug.Log("SSService Access Token was changed");
@@ -346,7 +346,7 @@ public static class SSService {
     static void OnGetStolenItems(HTTPRequest request, HTTPResponse response) {
         SSResult result = new SSResult(response);
 
-        if (result.code == 0) {
+        if (result.code == ErrorCode.None) {
             UserData.InitContendedItems(result.data);
         }
 

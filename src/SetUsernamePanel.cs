@@ -37,7 +37,7 @@ public class SetUsernamePanel : MonoBehaviour
 	{
 		// Code 2 means the name is taken. Any other non-zero code is reported as a connection
 		// failure.
-		if(result.code == 0)
+		if(result.code == ErrorCode.None)
 		{
 			UserData.Username = usernameLabel.text;
 			SceneSingleton<LoginSceneController>.Instance.GetSSAccessToken();

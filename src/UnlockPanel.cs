@@ -116,7 +116,7 @@ public class UnlockPanel : MonoBehaviour {
 
 	private void OnAttemptUnlock(SSResult result) {
 		Singleton<PopupController>.Instance.Clear();
-		if (result.code == 0) {
+		if (result.code == ErrorCode.None) {
 			UserData.SpendCurrency(MSCurrency.Credits, _unlockCost);
 			MessageDispatcher.SendMessage("UpdateCurrency");
 			for (int i = 0; i < 6; i++) {
