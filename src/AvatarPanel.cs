@@ -265,7 +265,7 @@ public class AvatarPanel : SceneSingleton<AvatarPanel> {
 	}
 
 	void UpdateInventoryCount() {
-		itemCountLabel.text = string.Format("Capacity : {0}/{1}", UserData.Items.Count, 50);
+		itemCountLabel.text = string.Format("Capacity : {0}/{1}", UserData.Items.Count, UserData.MaxInventorySize);
 	}
 
 	void UpdateEquipButton() {

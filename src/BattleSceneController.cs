@@ -128,7 +128,7 @@ public class BattleSceneController : SceneSingleton<BattleSceneController>
         if(UserData.RoomType == MSRoomType.LiveVS)
             PhotonNetwork.Disconnect();
 
-        Application.LoadLevel(2);
+        Application.LoadLevel((int) MSScene.Menu);
     }
     public void NextMatch()
     {
@@ -137,7 +137,7 @@ public class BattleSceneController : SceneSingleton<BattleSceneController>
 
         UserData.RoomType = MSRoomType.Bot;
         UserData.NextMap = ListExtensions.RandomEnumValue<MSMap>();
-        Application.LoadLevel(3);
+        Application.LoadLevel((int) MSScene.Battle);
     }
 
     //---------------------------------------
@@ -148,7 +148,7 @@ public class BattleSceneController : SceneSingleton<BattleSceneController>
         if (isPaused && UserData.RoomType == MSRoomType.LiveVS)
         {
             PhotonNetwork.Disconnect();
-            Application.LoadLevel(2);
+            Application.LoadLevel((int) MSScene.Menu);
 
             PopupController.Instance.Notify("Notification", "You left the game.", null, "Ok");
         }
@@ -159,7 +159,7 @@ public class BattleSceneController : SceneSingleton<BattleSceneController>
         if (!SceneSingleton<PhaseController>.Instance.isGameOver)
         {
             PhotonNetwork.Disconnect();
-            Application.LoadLevel(2);
+            Application.LoadLevel((int) MSScene.Menu);
 
             PopupController.Instance.Notify("Notification", "Other player has left the game.", null, "Ok");
         }

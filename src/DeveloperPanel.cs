@@ -211,7 +211,7 @@ public class DeveloperPanel : SceneSingleton< DeveloperPanel >
 		if (result.code == ErrorCode.None)
 		{
 			UserData.AccountId = SSService.TemporaryAccountId;
-			Application.LoadLevel( 2 );
+			Application.LoadLevel((int) MSScene.Menu);
 
 			Singleton< PopupController >.Instance.Notify( "Notification", "Your save data will now be synced across devices.", null, "Ok" );
 		}

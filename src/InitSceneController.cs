@@ -34,7 +34,7 @@ public class InitSceneController : SceneSingleton<InitSceneController> {
 	// Update is called once per frame
 	void Update () {
 		if (hasFbInit) {
-			Application.LoadLevel(1); 
+			Application.LoadLevel((int) MSScene.Login); 
 		}
 	}
 	

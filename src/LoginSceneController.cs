@@ -49,7 +49,7 @@ public class LoginSceneController : SceneSingleton<LoginSceneController> {
 			UserData.AccountType = SceneSingleton<LoginSceneController>.Instance.accountType;
 			SSService.CloudSave();
 		}
-		Application.LoadLevel(2);
+		Application.LoadLevel((int) MSScene.Menu);
 		Singleton<PopupController>.Instance.Clear();
 	}
 
@@ -78,7 +78,7 @@ public class LoginSceneController : SceneSingleton<LoginSceneController> {
 		}
 		else {
 			Debug.Log("Couldn't find save file on server");
-			Application.LoadLevel(2);
+			Application.LoadLevel((int) MSScene.Menu);
 		}
 	}
 
@@ -89,7 +89,7 @@ public class LoginSceneController : SceneSingleton<LoginSceneController> {
 		}
 		else {
 			Debug.Log("Error retrieving stash items");
-			Application.LoadLevel(2);
+			Application.LoadLevel((int) MSScene.Menu);
 		}
 	}
 }

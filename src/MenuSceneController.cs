@@ -43,7 +43,7 @@ public class MenuSceneController : SceneSingleton<MenuSceneController>
 
     public void OpenBattleMenu()
     {
-        if (UserData.Items.Count >= 50)
+        if (UserData.Items.Count >= UserData.MaxInventorySize)
         {
             PopupController.Instance.Notify("Notification", "Unable to start a battle as your inventory is full. You must discard some items first.", null, "Ok");
             return;
@@ -162,7 +162,7 @@ public class MenuSceneController : SceneSingleton<MenuSceneController>
 
         UserData.RoomType = MSRoomType.Bot;
         UserData.NextMap = ListExtensions.RandomEnumValue<MSMap>();
-        Application.LoadLevel(3);
+        Application.LoadLevel((int) MSScene.Battle);
     }
 
     void hideAllPanels()

@@ -176,7 +176,7 @@ public class RoomPanel : MonoBehaviour
         UnityEngine.Random.seed = Singleton<PhotonService>.Instance.GetSeed();
         UserData.NextMap = Singleton<PhotonService>.Instance.GetMap();
 
-        PhotonNetwork.LoadLevel(3);
+        PhotonNetwork.LoadLevel((int) MSScene.Battle);
     }
 
     #region UI

@@ -123,7 +123,7 @@ public class ShopPanel : SceneSingleton<ShopPanel>
             return;
         }
 
-        if (UserData.Items.Count >= 50)
+        if (UserData.Items.Count >= UserData.MaxInventorySize)
         {
             Singleton<PopupController>.Instance.Notify("Notification", "Inventory is full. You must discard some items first.", null, "Ok");
             return;
