@@ -413,10 +413,10 @@ public class AvatarPanel : SceneSingleton<AvatarPanel> {
 			if (ItemUtils.Equals(equippedSlot.item, selectedSlot.item)) {
 				Singleton<PopupController>.Instance.Notify("Notification", "You can't sell an equipped item.", null, "Ok");
 			} else {
-				string t = "Confirmation";
-				string m = string.Format("Discard this item? This cannot be undone.");
+				string title = "Confirmation";
+				string message = string.Format("Discard this item? This cannot be undone.");
 				Singleton<PopupController>.Instance.Sell(
-					t, m, selectedSlot.item, null, OnConfirmSell, "No", "Yes"
+					title, message, selectedSlot.item, null, OnConfirmSell, "No", "Yes"
 					);
 			}
 		} else {

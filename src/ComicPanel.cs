@@ -74,9 +74,9 @@ public class ComicPanel : SceneSingleton< ComicPanel >
 
 	void CreatePageDots()
 	{
-		var a = pageDots.Count;
-		while (a-- > 0)
-			Destroy( pageDots[a].gameObject );
+		var count = pageDots.Count;
+		while (count-- > 0)
+			Destroy( pageDots[count].gameObject );
 
 		pageDots = new List< UISprite >();
 		for (var i = 0; i < maxPages; i++)

@@ -30,7 +30,7 @@ public static class ItemUtils {
 	/// <param name="loot">Loot.</param>
 	/// <param name="parent">Parent.</param>
 	public static GameObject CreateItemCardFromEntity(MSLootEntity loot, GameObject parent) {
-		var GO = (GameObject)null;
+		GameObject GO = null;
 
         if (loot.item != null) {
 
